@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WindowsApplication
+{
+   public partial class App : Application
+   {
+   }
+}

@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using System.Xml.XPath;
+using System.Xml.Schema;
+using Pair = System.Collections.Generic.
+    KeyValuePair<string, System.Collections.Generic.IEnumerator<object[]>>;
+using System.Collections;
+
+
+namespace EventAbstractionAPI.ApplicationObjectModel
+{
+    public class XPathNav : XPathNavigator
+    {
+        private myTreeNodeClass _previousNode;
+        private myTreeNodeClass _currentNode;
+
+        public XPathNav(myTreeNodeClass tnc)
+        {
+            this._currentNode = tnc;
+        }
+
+        public override string BaseURI
+        {
+            get { return string.Empty; }
+        }
+
+        public override XPathNavigator Clone()
+        {
+            XPathNavigator ref_clone = (XPathNavigator)this.MemberwiseClone();
+            return ref_clone;
+        }
+
+        public override bool IsEmptyElement
+        {
+            get
+            {
+                return this._currentNode == null;
+            }
+        }
+
+        /// <summary>
+        /// Positions are compared by this node's name against the other navigator's Value, so two
+        /// nodes are treated as the same when a name equals a value text.
+        /// </summary>
+        public override bool IsSamePosition(XPathNavigator other)
+        {
+            bool thisIsSame = this._currentNode.name == other.Value;
+            return thisIsSame;
+        }
+
+        public override string LocalName
+        {
+            get
+            {
+                switch (this._currentNode.NodeType)
+                {
+                    case XPathNodeType.Element:
+
+                        //On element node this return the local name of the element.
+                        return this._currentNode.name;
+                    case XPathNodeType.Attribute:
+                        //On attribute node this returns the attribute minus the prefix
+                        return this._currentNode.name;
+                    case XPathNodeType.Namespace:
+                        throw new System.Exception("The method or operation is not implemented.");
+                    case XPathNodeType.ProcessingInstruction:
+                        throw new System.Exception("The method or operation is not implemented.");
+                    default:
+                        return string.Empty;
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Only moves forward through later siblings; if the target is elsewhere the navigator is
+        /// left on the last sibling.
+        /// </summary>
+        public override bool MoveTo(XPathNavigator other)
+        {
+            if (other.IsSamePosition(this))
+                return true;
+
+            while (MoveToNext())
+            {
+                if (other.IsSamePosition(this))
+                    return true;
+            }
+
+            return other.IsSamePosition(this);
+        }
+
+        /// <summary>
+        /// Attributes here are childless child nodes; on failure the navigator returns to the node
+        /// it started from.
+        /// </summary>
+        public override bool MoveToFirstAttribute()
+        {
+            this._previousNode = this._currentNode;
+
+            if (!this.MoveToFirstChild())
+            {
+                this._currentNode = this._previousNode;
+                return false;
+            }
+
+            // Skips leading element children until the first leaf is found.
+            while (!(this._currentNode.NodeType == XPathNodeType.Attribute))
+                if (!this.MoveToNext())
+                {
+                    this._currentNode = this._previousNode;
+                    return false;
+                }
+
+            return true;
+        }
+
+        public override bool MoveToFirstChild()
+        {
+            if (this._currentNode.Children.Count > 0)
+            {
+                this._previousNode = this._currentNode;
+                this._currentNode = this._currentNode.FirstChild;
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public override bool MoveToFirstNamespace(XPathNamespaceScope namespaceScope)
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+
+        public override bool MoveToId(string id)
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+
+        /// <summary>
+        /// The root has no parent, so the null access is caught and reported as no next sibling.
+        /// </summary>
+        public override bool MoveToNext()
+        {
+            try
+            {
+                IEnumerator<myTreeNodeClass> myNodeEnumerator = this._currentNode.Parent.Children.GetEnumerator();
+
+                // Scans siblings from the start each call, so stepping through n siblings costs
+                // about n squared comparisons.
+                while (myNodeEnumerator.MoveNext())
+                    if (this._currentNode == myNodeEnumerator.Current)
+                        if (myNodeEnumerator.MoveNext())
+                        {
+                            this._previousNode = this._currentNode;
+                            this._currentNode = myNodeEnumerator.Current;
+                            return true;
+                        }
+
+            }
+            catch (Exception)
+            {
+            }
+
+            return false;
+        }
+
+        public override bool MoveToNextAttribute()
+        {
+            // Saved so a failed search restores the starting attribute; a later MoveToNext
+            // overwrites this field otherwise.
+            this._previousNode = this._currentNode;
+
+            if (!this.MoveToNext())
+            {
+                this._currentNode = this._previousNode;
+                return false;
+            }
+
+            while (!(this._currentNode.NodeType == XPathNodeType.Attribute))
+                if (!this.MoveToNext())
+                {
+                    this._currentNode = this._previousNode;
+                    return false;
+                }
+
+            return true;
+        }
+
+        public override bool MoveToNextNamespace(XPathNamespaceScope namespaceScope)
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+
+        public override bool MoveToParent()
+        {
+            if (this._currentNode.Parent != null)
+            {
+                this._previousNode = this._currentNode;
+                this._currentNode = this._currentNode.Parent;
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public override bool MoveToPrevious()
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+
+        public override string Name
+        {
+            get
+            {
+                switch (this._currentNode.NodeType)
+                {
+                    case XPathNodeType.Element:
+
+                        //On element node this continues to return the local name of the element.
+                        return this._currentNode.name;
+                    case XPathNodeType.Attribute:
+                        //On attribute node this returns the attribute minus the prefix
+                        return this._currentNode.name;
+                    case XPathNodeType.Namespace:
+                        throw new System.Exception("The method or operation is not implemented.");
+                    case XPathNodeType.ProcessingInstruction:
+                        throw new System.Exception("The method or operation is not implemented.");
+                    default:
+                        return string.Empty;
+
+                }
+
+            }
+        }
+
+        public override XmlNameTable NameTable
+        {
+            get { throw new System.Exception("The method or operation is not implemented."); }
+        }
+
+        public override string NamespaceURI
+        {
+            get { return string.Empty; }
+        }
+
+        public override XPathNodeType NodeType
+        {
+            get
+            {
+                return this._currentNode.NodeType;
+            }
+        }
+
+        public override string Prefix
+        {
+            get { throw new System.Exception("The method or operation is not implemented."); }
+        }
+
+        public override string Value
+        {
+            get
+            {
+
+                try
+                {
+                    // A null data object throws here and the node name is returned instead.
+                    return this._currentNode.value.ToString();
+                }
+                catch (Exception)
+                {
+
+                    return _currentNode.name;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Lets query results be mapped back to tree nodes; callers cast the iterator's Current to
+        /// this class.
+        /// </summary>
+        public object getCurrentNode()
+        {
+            return this._currentNode;
+        }
+    }
+
+}
