@@ -4,7 +4,6 @@ using System.Workflow.Activities;
 using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.ComponentModel;
-using System.Workflow.ComponentModel.Design;
 using System.Collections;
 using System.Diagnostics;
 namespace EventAbstractionAPI.RuleEngine
