@@ -15,7 +15,7 @@ namespace WindowsApplication
         /// </summary>
         public void method1(ICapturedEvent evt)
         {
-            AOM.Execute("xpath://*[@Tag='PrintItem']", ApplicationObjectModel.CallType.Set, "IsEnabled", false);
+            AOM.Execute("xpath://*[@Tag='PrintItem']", ApplicationObjectModel.CallType.Property, "IsEnabled", false);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace WindowsApplication
         ApplicationObjectModel AOM = new ApplicationObjectModel(true);
         public void method1(ICapturedEvent evt)//ovde mogu da se pojave niza parametara
         {
-            AOM.Execute("xpath://*[@Name='button1']", ApplicationObjectModel.CallType.Property, "set_Height", new object[] { 100 });
+            AOM.Execute("xpath://*[@Name='button1']", ApplicationObjectModel.CallType.Property, "Height", new object[] { 100 });
         }
     }
 
