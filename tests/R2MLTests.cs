@@ -113,7 +113,6 @@ namespace EventAbstractionAPI.Tests
 
             // With no expression yet, the query makes an assign expression.
             RuleFactory.Instance.addReactionRuleProducedAction(1, "//Button");
-            rule.producedAction.assignActionExpression.arguements = new TypedLiteral[1];
             RuleFactory.Instance.addReactionRuleProducedAction(1, new List<string> { "int" }, new List<string> { "5" });
             RuleFactory.Instance.addReactionRuleProducedAction(1, RuleFactory.ActionType.property, "Width");
             Assert.Equal("Width", rule.producedAction.assignActionExpression.propertyID);

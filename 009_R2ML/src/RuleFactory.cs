@@ -269,12 +269,14 @@ namespace R2ML
             ReactionRule rr = getReactionRulebyIndex(ruleNumber);
 
             // Builds one literal per parameter, pairing types[i] with parameter[i]. types needs at
-            // least parameter.Count entries, and extra types are ignored. An empty parameter list
-            // changes nothing.
+            // least parameter.Count entries, and extra types are ignored. An existing expression's
+            // literals are replaced by exactly parameter.Count new ones.
+            if (rr.producedAction.assignActionExpression != null)
+                rr.producedAction.assignActionExpression.arguements = new TypedLiteral[parameter.Count];
+            else if (rr.producedAction.invokeActionExpression != null)
+                rr.producedAction.invokeActionExpression.arguements = new TypedLiteral[parameter.Count];
             for (int i = 0; i < parameter.Count; i++)
             {
-                // An existing expression must already have an arguements array with room for
-                // parameter.Count entries.
                 if (rr.producedAction.assignActionExpression != null)
                 {
                     rr.producedAction.assignActionExpression.arguements[i] = new TypedLiteral();

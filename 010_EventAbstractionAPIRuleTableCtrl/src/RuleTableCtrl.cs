@@ -169,7 +169,7 @@ namespace EventAbstractionAPI.RuleTableCtrl
                         }catch (Exception){}
 
                         if (checkSTRINGType)
-							Action_parameter += r.producedAction.invokeActionExpression.arguements[a].lexicalValue;
+							Action_parameter += "\"" + r.producedAction.invokeActionExpression.arguements[a].lexicalValue + "\"";
 						else
 							Action_parameter += r.producedAction.invokeActionExpression.arguements[a].lexicalValue;
 					}
@@ -184,7 +184,7 @@ namespace EventAbstractionAPI.RuleTableCtrl
 							Action_parameter += ", ";
 
                         if (r.producedAction.assignActionExpression.arguements[a].datatypeID.ToLower() == "string")
-							Action_parameter += r.producedAction.assignActionExpression.arguements[a].lexicalValue;
+							Action_parameter += "\"" + r.producedAction.assignActionExpression.arguements[a].lexicalValue + "\"";
 						else
 							Action_parameter += r.producedAction.assignActionExpression.arguements[a].lexicalValue;
 					}
@@ -221,7 +221,7 @@ namespace EventAbstractionAPI.RuleTableCtrl
 			// The current rule count, taken before the add, becomes the new rule's id, so ids run
 			// "0", "1", and so on. The returned count is the new rule's 1-based row number; for an
 			// empty list the id is "0" and the return value is 1.
-			R2ML.RuleFactory.Instance.addReactionRule(R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList.Count.ToString());
+			FillNewRule(R2ML.RuleFactory.Instance.addReactionRule(R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList.Count.ToString()) - 1);
 
 			DrawRule(Event_src, Event, Precondition, actionSource, actionCall, Action_parameter, Postcondition);
             // The event is raised without a null check. A handler must be attached before rules
@@ -447,20 +447,19 @@ namespace EventAbstractionAPI.RuleTableCtrl
 					{
 						textValue = textValue.Remove(textValue.Length - 2, 2);
 						R2ML.RuleFactory.Instance.addReactionRuleProducedAction(
-							RuleNumber, RuleFactory.ActionType.Invoke, textValue);
+							RuleNumber, RuleFactory.ActionType.method, textValue);
 					}
 					else
 					{
 						R2ML.RuleFactory.Instance.addReactionRuleProducedAction(
-							RuleNumber, RuleFactory.ActionType.Assign, textValue);
+							RuleNumber, RuleFactory.ActionType.property, textValue);
 					}
 					ViewUpdateOccured();
 					break;
 				case 6: // Action Parameters
 					string textVal = ((Control)sender).Text;
-					// Arguments are split on commas only, so surrounding spaces are kept. In `"a",
-					// "b"` the second item starts with a space and is not recognised as a quoted
-					// string.
+					// Arguments are split on commas and trimmed, so `"a", "b"` gives two quoted
+					// strings.
 					string[] arguementsList = textVal.Split(',');
 
 					List<String> typesList = new List<string>();
@@ -468,19 +467,19 @@ namespace EventAbstractionAPI.RuleTableCtrl
 
 					foreach (string item in arguementsList)
 					{
-						string itemLocal = item;
-						if (isString(item))
+						string itemLocal = item.Trim();
+						if (isString(itemLocal))
 						{
 							itemLocal = itemLocal.Remove(0, 1); // Remove " at the start
 							itemLocal = itemLocal.Remove(itemLocal.Length - 1, 1); // Remove " at the end
 
 							typesList.Add("String");
-							valuesList.Add(item);
+							valuesList.Add(itemLocal);
 						}
 						else
 						{
 							typesList.Add("");
-							valuesList.Add(item);
+							valuesList.Add(itemLocal);
 						}
 					}
 
@@ -725,51 +724,54 @@ namespace EventAbstractionAPI.RuleTableCtrl
 
         private void CreateNewDocument()
         {
-            // Every nested part that UpdateUIControls reads is filled in here: an assign action
-            // with one context argument, one postcondition argument, and an event expression.
-            // Redrawing the new rule therefore does not dereference a null. Index 0 assumes this
-            // is the first rule in the list.
-            R2ML.RuleFactory.Instance.addReactionRule("rule1");
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].conditions = "";
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].Documentation = new Documentation();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].Documentation.SourceCode = new SourceCode();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].Documentation.SourceCode.MethodInstance = new SourceCode.Method();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].Documentation.SourceCode.MethodInstance.Name = "method1";
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].postcondition = new PostCondition();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].postcondition.objectClassificationAtom = new ObjectClassificationAtom();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].postcondition.objectClassificationAtom.arguements = new ObjectVariable[1];
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].postcondition.objectClassificationAtom.arguements[0] = new ObjectVariable();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].postcondition.objectClassificationAtom.arguements[0].name = "";
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction = new ProducedAction();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression = new ProducedAction.AssignActionExpression();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.arguements = new TypedLiteral[1];
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.arguements[0] = new TypedLiteral();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.arguements[0].datatypeID = "";
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.arguements[0].lexicalValue = "";
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.contextArguement = new ObjectVariable[1];
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.contextArguement[0] = new ObjectVariable();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.contextArguement[0].name = "";
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].producedAction.assignActionExpression.propertyID = "";
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent = new TriggeringEvent();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent.messageEventExpression = new TriggeringEvent.MessageEventExpression();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent.messageEventExpression.sender = "";
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent.messageEventExpression.arguements = new ObjectVariable[1];
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent.messageEventExpression.arguements[0] = new ObjectVariable();
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent.messageEventExpression.arguements[0].name = "";
-
-
-            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].triggeringEvent.messageEventExpression.eventType = "";
+            FillNewRule(R2ML.RuleFactory.Instance.addReactionRule("rule1") - 1);
 
             // Raising the event lets the host serialize the new rule base and call updateUI again
             // with non-empty markup.
             ViewUpdateOccured();
+        }
+
+        private void FillNewRule(int index)
+        {
+            // Every nested part that UpdateUIControls reads is filled in here: an assign action
+            // with one context argument, one postcondition argument, and an event expression.
+            // Redrawing the new rule therefore does not dereference a null.
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].conditions = "";
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].Documentation = new Documentation();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].Documentation.SourceCode = new SourceCode();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].Documentation.SourceCode.MethodInstance = new SourceCode.Method();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].Documentation.SourceCode.MethodInstance.Name = "method1";
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].postcondition = new PostCondition();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].postcondition.objectClassificationAtom = new ObjectClassificationAtom();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].postcondition.objectClassificationAtom.arguements = new ObjectVariable[1];
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].postcondition.objectClassificationAtom.arguements[0] = new ObjectVariable();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].postcondition.objectClassificationAtom.arguements[0].name = "";
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction = new ProducedAction();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression = new ProducedAction.AssignActionExpression();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.arguements = new TypedLiteral[1];
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.arguements[0] = new TypedLiteral();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.arguements[0].datatypeID = "";
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.arguements[0].lexicalValue = "";
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.contextArguement = new ObjectVariable[1];
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.contextArguement[0] = new ObjectVariable();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.contextArguement[0].name = "";
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].producedAction.assignActionExpression.propertyID = "";
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent = new TriggeringEvent();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent.messageEventExpression = new TriggeringEvent.MessageEventExpression();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent.messageEventExpression.sender = "";
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent.messageEventExpression.arguements = new ObjectVariable[1];
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent.messageEventExpression.arguements[0] = new ObjectVariable();
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent.messageEventExpression.arguements[0].name = "";
+
+
+            R2ML.RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[index].triggeringEvent.messageEventExpression.eventType = "";
         }
 
         #endregion
