@@ -47,7 +47,7 @@ namespace Microsoft.Xml.Designers {
           InitializeComponent();
 
           // Handle changes in the UI by regenerating XML
-          this.ruleTableCtrl1.ViewUpdateOccured +=new EventAbstractionAPI.RuleTableCtrl.RuleTableCtrl.UpdateHandler(DocumentContentChangedHandler);
+          this.ruleTableCtrl1.ViewUpdateOccured += () => DocumentContentChangedHandler(this.ruleTableCtrl1, EventArgs.Empty);
           
       }
 
@@ -297,7 +297,7 @@ namespace Microsoft.Xml.Designers {
       /// </summary>
       public void OnChangeLineText(TextLineChange[] pTextLineChange, int fLast) {
 
-          if (this.ruleTableCtrl1.updatingOnUserEdit == false) {
+          if (this.updatingOnUserEdit == false) {
 
               int lines;
               buffer.GetLineCount(out lines);
@@ -453,7 +453,7 @@ namespace Microsoft.Xml.Designers {
 
                       this.lastxml = text;
 
-                      this.ruleTableCtrl1.updateUI(text, BaseUri);
+                      this.ruleTableCtrl1.updateUI(text);
                   }
               } catch (System.Exception e) {
                   System.Console.WriteLine((e.InnerException ?? e).Message);
