@@ -12,9 +12,13 @@ namespace Microsoft.VisualStudio
         public const int E_NOTIMPL = unchecked((int)0x80004001);
         public const int E_INVALIDARG = unchecked((int)0x80070057);
         public const int VS_E_INCOMPATIBLEDOCDATA = unchecked((int)0x80041FEA);
+        public const int OLECMDERR_E_NOTSUPPORTED = unchecked((int)0x80040100);
+        public const int OLECMDERR_E_UNKNOWNGROUP = unchecked((int)0x80040104);
 
         public const uint CEF_OPENFILE = 0x00000002;
         public const uint CEF_SILENT = 0x00000004;
+        public const uint CEDITF_CREATENEWDOC = 0x00000001;
+        public const uint CEDITF_OPENFILE = CEF_OPENFILE;
 
         public static readonly Guid LOGVIEWID_Primary = Guid.Empty;
         public static readonly Guid LOGVIEWID_Designer = new Guid("7651a702-06e5-11d1-8ebd-00a0c90f26ea");
@@ -23,6 +27,7 @@ namespace Microsoft.VisualStudio
 
         public enum VSStd97CmdID
         {
+            Open = 222,
             Code = 333,
         }
     }

@@ -7,7 +7,7 @@ using System.Text;
 using System.IO;
 using System.Xml.Serialization;
 
-using RuleTableCtrl;
+using EventAbstractionAPI.RuleTableCtrl;
 
 namespace Company.Spike3
 {

@@ -16,13 +16,13 @@ namespace Company.Spike3
     public sealed class Editor2Factory : Microsoft.VisualStudio.Shell.Interop.IVsEditorFactory
     {
         #region Fields
-        private spike3Package MyPackage;
+        private EventAbstractionAPI.RuleEditor.RuleEditorPackage MyPackage;
         private Microsoft.VisualStudio.Shell.ServiceProvider vsServiceProvider = null;
         #endregion
 
 
         #region IVsEditorFactory
-        public Editor2Factory(spike3Package packageEditor)
+        public Editor2Factory(EventAbstractionAPI.RuleEditor.RuleEditorPackage packageEditor)
         {
             Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, "Entering {0} constructor", this.ToString()));
             this.MyPackage = packageEditor;

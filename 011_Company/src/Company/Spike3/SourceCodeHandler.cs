@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using RuleTableCtrl;
+using EventAbstractionAPI.RuleTableCtrl;
 using EnvDTE;
 using EnvDTE80;
 using System.Windows.Forms;

@@ -15,7 +15,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.Win32;
 using VSLangProj80;
-using RuleTableCtrl;
+using EventAbstractionAPI.RuleTableCtrl;
 
 
 namespace Microsoft.Xml.Designers
@@ -33,9 +33,9 @@ namespace Microsoft.Xml.Designers
         string lastxml;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.TextBox textBox1;
-        private RuleTableCtrl.RuleTableCtrl ruleTableCtrl1;
+        private EventAbstractionAPI.RuleTableCtrl.RuleTableCtrl ruleTableCtrl1;
 
-        Company.Spike3.spike3Package myPackage;
+        EventAbstractionAPI.RuleEditor.RuleEditorPackage myPackage;
         uint cookie;
         bool updatingOnUserEdit;
 
@@ -43,7 +43,7 @@ namespace Microsoft.Xml.Designers
         {
         }
 
-        public CmlViewer(Company.Spike3.spike3Package package, string pszMkDocument, IVsTextLines textBuffer)
+        public CmlViewer(EventAbstractionAPI.RuleEditor.RuleEditorPackage package, string pszMkDocument, IVsTextLines textBuffer)
         {
             // Reading Instance forces the singletons to be built now, so SourceCodeHandler
             // subscribes to the sync proxy before any rule can be created or deleted.
@@ -56,7 +56,7 @@ namespace Microsoft.Xml.Designers
             InitializeComponent();
 
             // Every grid edit is pushed into the text buffer through this handler.
-            ruleTableCtrl1.ViewUpdateOccured +=new RuleTableCtrl.RuleTableCtrl.UpdateHandler(DocumentContentChangedHandler);
+            ruleTableCtrl1.ViewUpdateOccured += () => DocumentContentChangedHandler(ruleTableCtrl1, EventArgs.Empty);
 
         }
 
@@ -69,7 +69,7 @@ namespace Microsoft.Xml.Designers
         /// <summary>
         /// Only stores references; the buffer belongs to the document and is not released here.
         /// </summary>
-        void PrivateInit(Company.Spike3.spike3Package package, string pszMkDocument, IVsTextLines textBuffer)
+        void PrivateInit(EventAbstractionAPI.RuleEditor.RuleEditorPackage package, string pszMkDocument, IVsTextLines textBuffer)
         {
 
             myPackage = package;
@@ -82,7 +82,7 @@ namespace Microsoft.Xml.Designers
         {
 
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
-            this.ruleTableCtrl1 = new RuleTableCtrl.RuleTableCtrl();
+            this.ruleTableCtrl1 = new EventAbstractionAPI.RuleTableCtrl.RuleTableCtrl();
             this.textBox1 = new System.Windows.Forms.TextBox();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();
@@ -280,11 +280,11 @@ namespace Microsoft.Xml.Designers
                         cmdf = OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED;
                         break;
                     default:
-                        return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+                        return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
                 }
             }
             else
-                return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+                return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
             prgCmds[0].cmdf = (uint)cmdf;
             return (int)VSConstants.S_OK;
         }
@@ -315,11 +315,11 @@ namespace Microsoft.Xml.Designers
                         }
                         break;
                     default:
-                        return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+                        return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
                 }
             }
             else
-                return (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP;
+                return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
             return (int)VSConstants.S_OK;
         }
         #endregion
@@ -561,7 +561,7 @@ namespace Microsoft.Xml.Designers
                     {
                         lastxml = strUi;
 
-                        ruleTableCtrl1.updateUI(strUi, BaseUri);
+                        ruleTableCtrl1.updateUI(strUi);
                     }
                 }
                 catch (Exception exception)

@@ -13,7 +13,7 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 
-using RuleTableCtrl;
+using EventAbstractionAPI.RuleTableCtrl;
 
 using Company;
 using Company.Spike3;
@@ -29,13 +29,13 @@ namespace Microsoft.Xml.Designers
         private string fileName;
         private string lastxml;
 
-        private spike3Package myPackage;
+        private EventAbstractionAPI.RuleEditor.RuleEditorPackage myPackage;
         private ServiceProvider vsServiceProvider = null;
         private IVsTextLines buffer = null;
 
         public RuleVisualization() { }
 
-        public RuleVisualization(spike3Package package, string pszMkDocument, IVsTextLines textBuffer)
+        public RuleVisualization(EventAbstractionAPI.RuleEditor.RuleEditorPackage package, string pszMkDocument, IVsTextLines textBuffer)
         {
             // Reading these singletons forces them to be built, so Cml_Updater subscribes to the
             // proxy before this pane does.
@@ -63,7 +63,7 @@ namespace Microsoft.Xml.Designers
 
         #region Private Helper Methods
 
-        private void PrivateInit(spike3Package package, string pszMkDocument, IVsTextLines textBuffer)
+        private void PrivateInit(EventAbstractionAPI.RuleEditor.RuleEditorPackage package, string pszMkDocument, IVsTextLines textBuffer)
         {
             myPackage = package;
             buffer = textBuffer;
@@ -174,11 +174,11 @@ namespace Microsoft.Xml.Designers
                     default:
                         // Every Standard97 command other than Open is reported as unsupported, so
                         // the shell routes it elsewhere.
-                        return ((int)Constants.OLECMDERR_E_NOTSUPPORTED);
+                        return ((int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED);
                 }
             }
             else
-                return ((int)Constants.OLECMDERR_E_NOTSUPPORTED);
+                return ((int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED);
 
             // set the flag to indicate what happended
             prgCmds[0].cmdf = (uint)cmdf;
