@@ -36,16 +36,7 @@ namespace EventAbstractionAPI.Tests
         private Control Named(string text)
         {
             Application.DoEvents();
-            return Descendants(_shell.EditorWindow).First(c => c.Visible && c.Text == text);
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Descendants(child)) yield return grandChild;
-            }
+            return RuleTableCtrlTests.Descendants(_shell.EditorWindow).First(c => c.Visible && c.Text == text);
         }
 
         [Fact]
@@ -76,9 +67,7 @@ namespace EventAbstractionAPI.Tests
         {
             File.WriteAllText(_file, "");
             _shell.Open(_file);
-            Control link = Named("click here");
-            link.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(EventArgs) }, null)
-                .Invoke(link, new object[] { EventArgs.Empty });
+            RuleTableCtrlTests.Raise(Named("click here"), "OnClick");
             Assert.Contains("r2ml:ruleID=\"rule1\"", _shell.Buffer.Text);
         }
 

@@ -41,7 +41,7 @@ namespace EventAbstractionAPI.Tests
             return _table.Controls.Find("txtbx&" + rule + "&" + column, true).Single();
         }
 
-        private static void Raise(Control control, string onEvent)
+        internal static void Raise(Control control, string onEvent)
         {
             control.GetType().GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(EventArgs) }, null)
                 .Invoke(control, new object[] { EventArgs.Empty });
@@ -52,7 +52,7 @@ namespace EventAbstractionAPI.Tests
             return Descendants(_table).First(c => c.Visible && c.Text == text);
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
+        internal static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
         {
             foreach (Control child in parent.Controls)
             {

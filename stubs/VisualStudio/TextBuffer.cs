@@ -31,7 +31,7 @@ namespace VisualStudio
             lines.Setup(b => b.GetLengthOfLine(It.IsAny<int>(), out It.Ref<int>.IsAny))
                 .Returns(new LineLength((int line, out int length) => { length = Lines[line].Length; return 0; }));
             lines.Setup(b => b.GetLastLineIndex(out It.Ref<int>.IsAny, out It.Ref<int>.IsAny))
-                .Returns(new LastLineIndex((out int line, out int index) => { line = Lines.Length - 1; index = Lines[line].Length; return 0; }));
+                .Returns(new LastLineIndex((out int line, out int index) => { string[] lines = Lines; line = lines.Length - 1; index = lines[line].Length; return 0; }));
             lines.Setup(b => b.GetLineText(It.IsAny<int>(), It.IsAny<int>(), It.IsAny<int>(), It.IsAny<int>(), out It.Ref<string>.IsAny))
                 .Returns(new LineText((int startLine, int startIndex, int endLine, int endIndex, out string result) =>
                 {
@@ -77,9 +77,10 @@ namespace VisualStudio
 
         private int Offset(int line, int index)
         {
+            string[] lines = Lines;
             int offset = 0;
             for (int i = 0; i < line; i++)
-                offset += Lines[i].Length + 1;
+                offset += lines[i].Length + 1;
             return offset + index;
         }
     }
