@@ -135,7 +135,7 @@ namespace EventAbstractionAPI.CodeGenerator
                         // "new EventLoop" in any spacing counts as already present.
                         if (!FindDeclaration(selection, "newEventLoop"))
                         {
-                            selection.Text += "\nEventLoop c = new EventLoop();";
+                            selection.Text += "EventLoop c = new EventLoop();\n";
                         }
 
                         selection.MoveToLineAndOffset(oldLine, oldAnchor, false);
