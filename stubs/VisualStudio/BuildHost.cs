@@ -28,20 +28,15 @@ namespace VisualStudio
         {
             _root = new ProjectFile(Path.GetFullPath(folder), true);
             Mock<Project> project = new Mock<Project>();
-            project.Setup(p => p.Name).Returns(Path.GetFileName(_root.Path));
+            project.Setup(p => p.Name).Returns(_root.Name);
             project.Setup(p => p.ProjectItems).Returns(Items(_root));
             _dte.Setup(d => d.Events.BuildEvents).Returns(_buildEvents.Object);
             _dte.Setup(d => d.Events.SolutionEvents).Returns(new Mock<SolutionEvents>().Object);
             _dte.Setup(d => d.Solution.Projects.Item(It.IsAny<object>())).Returns((object name) =>
             {
-                if (!Equals(name, project.Object.Name)) throw new ArgumentException("No project " + name);
+                if (!Equals(name, _root.Name)) throw new ArgumentException("No project " + name);
                 return project.Object;
             });
-        }
-
-        public string ProjectName
-        {
-            get { return Path.GetFileName(_root.Path); }
         }
 
         /// <summary>Connects the add-in, builds the project and saves what changed.</summary>
@@ -51,7 +46,7 @@ namespace VisualStudio
             Array custom = new object[0];
             addIn.OnConnection(_dte.Object, ext_ConnectMode.ext_cm_CommandLine, new Mock<AddIn>().Object, ref custom);
             _buildEvents.Raise(b => b.OnBuildBegin += null, vsBuildScope.vsBuildScopeProject, vsBuildAction.vsBuildActionBuild);
-            _buildEvents.Raise(b => b.OnBuildProjConfigBegin += null, ProjectName, "Debug", "Any CPU", "Debug");
+            _buildEvents.Raise(b => b.OnBuildProjConfigBegin += null, _root.Name, "Debug", "Any CPU", "Debug");
             _root.Save();
             addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
         }
@@ -70,6 +65,11 @@ namespace VisualStudio
             {
                 Path = path;
                 IsFolder = isFolder;
+            }
+
+            internal string Name
+            {
+                get { return System.IO.Path.GetFileName(Path); }
             }
 
             internal List<ProjectFile> Children
@@ -119,17 +119,17 @@ namespace VisualStudio
             items.Setup(i => i.Item(It.IsAny<object>())).Returns((object index) =>
             {
                 ProjectFile found = index is int ? folder.Children.ElementAtOrDefault((int)index - 1)
-                    : folder.Children.FirstOrDefault(c => System.IO.Path.GetFileName(c.Path) == (string)index);
+                    : folder.Children.FirstOrDefault(c => c.Name == (string)index);
                 if (found == null) throw new ArgumentException("No item " + index + " in " + folder.Path);
                 return Item(found);
             });
             items.Setup(i => i.AddFolder(It.IsAny<string>(), It.IsAny<string>()))
-                .Returns((string name, string kind) => Add(folder, new ProjectFile(System.IO.Path.Combine(folder.Path, name), true)));
+                .Returns((string name, string kind) => Add(folder, new ProjectFile(Path.Combine(folder.Path, name), true)));
             // The template is copied when it is there; Visual Studio 2005's path is not, and the item starts empty.
             items.Setup(i => i.AddFromTemplate(It.IsAny<string>(), It.IsAny<string>()))
                 .Returns((string template, string name) =>
                 {
-                    ProjectFile file = new ProjectFile(System.IO.Path.Combine(folder.Path, name), false);
+                    ProjectFile file = new ProjectFile(Path.Combine(folder.Path, name), false);
                     file.Text = File.Exists(template) ? File.ReadAllText(template) : "";
                     return Add(folder, file);
                 });
@@ -147,7 +147,7 @@ namespace VisualStudio
             if (file.Item != null) return file.Item;
             Mock<ProjectItem> item = new Mock<ProjectItem>();
             file.Item = item.Object;
-            item.Setup(i => i.Name).Returns(Path.GetFileName(file.Path));
+            item.Setup(i => i.Name).Returns(file.Name);
             item.Setup(i => i.ProjectItems).Returns(Items(file));
             if (!file.IsFolder)
             {
@@ -273,11 +273,7 @@ namespace VisualStudio
             /// <summary>The offset of a 1-based line and character, kept inside the text.</summary>
             private int Offset(int line, int character)
             {
-                string[] lines = _file.Text.Split('\n');
-                int offset = 0;
-                for (int i = 0; i < Math.Min(line, lines.Length + 1) - 1; i++)
-                    offset += lines[i].Length + 1;
-                return Math.Min(offset + character - 1, _file.Text.Length);
+                return Math.Min(TextBuffer.Offset(_file.Text, line - 1, character - 1), _file.Text.Length);
             }
 
             private VirtualPoint Point(int offset)

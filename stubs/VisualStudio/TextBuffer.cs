@@ -77,9 +77,15 @@ namespace VisualStudio
 
         private int Offset(int line, int index)
         {
-            string[] lines = Lines;
+            return Offset(_text, line, index);
+        }
+
+        /// <summary>The offset in text of a 0-based line and index; lines past the last count as its end.</summary>
+        internal static int Offset(string text, int line, int index)
+        {
+            string[] lines = text.Split('\n');
             int offset = 0;
-            for (int i = 0; i < line; i++)
+            for (int i = 0; i < line && i < lines.Length; i++)
                 offset += lines[i].Length + 1;
             return offset + index;
         }
