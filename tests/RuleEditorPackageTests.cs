@@ -63,12 +63,23 @@ namespace EventAbstractionAPI.Tests
         }
 
         [Fact]
-        public void AnEmptyFileOffersALinkThatCreatesADocument()
+        public void TheTableShowsItsOwnEditsOfAnEmptyFile()
         {
             File.WriteAllText(_file, "");
             _shell.Open(_file);
-            RuleTableCtrlTests.Raise(Named("click here"), "OnClick");
+            Control link = Named("click here");
+            RuleTableCtrlTests.Raise(link, "OnClick");
             Assert.Contains("r2ml:ruleID=\"rule1\"", _shell.Buffer.Text);
+            Assert.False(link.Visible);
+            Assert.NotNull(Find("txtbx&1&7"));
+
+            // A choice in the Event cell's completion list shows in the cell.
+            Find("txtbx&1&2").Text = "D";
+            ListBox list = (ListBox)Application.OpenForms.OfType<EventAbstractionAPI.RuleTableCtrl.Intellisense>().Last().Controls[0];
+            list.SelectedItem = "DoubleClick";
+            RuleTableCtrlTests.Raise(list, "OnDoubleClick");
+            Assert.Equal("DoubleClick", Find("txtbx&1&2").Text);
+            Assert.Contains("r2ml:eventType=\"DoubleClick\"", _shell.Buffer.Text);
         }
 
         [Fact]

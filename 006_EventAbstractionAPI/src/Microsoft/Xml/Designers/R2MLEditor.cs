@@ -292,12 +292,13 @@ namespace Microsoft.Xml.Designers {
 
       /// <summary>
       /// Text changes rebuild the table unless the rule table control's own updatingOnUserEdit flag
-      /// is set. Each event rereads the whole buffer; the changed ranges in pTextLineChange are not
-      /// used.
+      /// is set, which is only while its getXML serializes: the table's own edits, written into the
+      /// buffer, rebuild it too. Each event rereads the whole buffer; the changed ranges in
+      /// pTextLineChange are not used.
       /// </summary>
       public void OnChangeLineText(TextLineChange[] pTextLineChange, int fLast) {
 
-          if (this.updatingOnUserEdit == false) {
+          if (this.ruleTableCtrl1.updatingOnUserEdit == false) {
 
               int lines;
               buffer.GetLineCount(out lines);
