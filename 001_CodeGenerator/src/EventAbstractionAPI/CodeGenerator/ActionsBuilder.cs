@@ -14,11 +14,7 @@ namespace EventAbstractionAPI.CodeGenerator
     public class ActionsBuilder
     {
         private ArrayList _actionList = new ArrayList();
-        private ArrayList _actionCodeList = new ArrayList();
-        private string _query;
-        private string _calltype;
-        private string _call;
-        private string _args;
+        private IDictionary _actionCodeList = new Hashtable();
 
 
         #region Public Methods
@@ -39,10 +35,6 @@ namespace EventAbstractionAPI.CodeGenerator
             context.Add("namespace", "WindowsApplication");
             context.Add("Actions", _actionList);
             context.Add("ActionCode", _actionCodeList);
-            context.Add("query", _query);
-            context.Add("calltype", _calltype);
-            context.Add("call", _call);
-            context.Add("args", _args);
 
 
 
@@ -56,7 +48,6 @@ namespace EventAbstractionAPI.CodeGenerator
 
         private void GetActionCodeFromR2ML()
         {
-            string[] argumentlist = new string[1];
             if (RuleFactory.Instance.Initialized())
             {
                 foreach (ReactionRule r in RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList)
@@ -67,54 +58,30 @@ namespace EventAbstractionAPI.CodeGenerator
 
                         // The method name is added before the action is examined, so a rule whose
                         // action later throws still keeps its name in the list.
-                        _actionList.Add(r.Documentation.SourceCode.MethodInstance.Name);
+                        string method = r.Documentation.SourceCode.MethodInstance.Name;
+                        _actionList.Add(method);
+                        // Each rule's own action becomes its entry, keyed by its method.
                         if (r.producedAction.invokeActionExpression != null)
                         {
-                            // Values are quoted so the template emits them as C# string literals.
-                            _query = WrapInQuotes(r.producedAction.invokeActionExpression.contextArguement[0].name);
-                            _calltype = "ApplicationObjectModel.CallType.Method";
-
-                            _call = WrapInQuotes(r.producedAction.invokeActionExpression.operationID);
-                            // _query, _calltype, _call and the argument list are overwritten for
-                            // each rule, so only the last supported rule's values reach the
-                            // template.
-                            argumentlist = new string[r.producedAction.invokeActionExpression.arguements.Length];
-                            for (int j = 0; j < r.producedAction.invokeActionExpression.arguements.Length; j++)
-                            {
-                                argumentlist[j] = r.producedAction.invokeActionExpression.arguements[j].lexicalValue;
-                            }
+                            _actionCodeList.Add(method, ActionCode(r.producedAction.invokeActionExpression.contextArguement[0].name,
+                                "ApplicationObjectModel.CallType.Method", r.producedAction.invokeActionExpression.operationID,
+                                r.producedAction.invokeActionExpression.arguements));
                         }
                         else
                         {
                             if (r.producedAction.assignActionExpression != null)
                             {
-                                _query = WrapInQuotes(r.producedAction.assignActionExpression.contextArguement[0].name);
-                                _calltype = "ApplicationObjectModel.CallType.Property";
-                                _call = WrapInQuotes(r.producedAction.assignActionExpression.propertyID);
-                                argumentlist = new string[1];
                                 // A property assignment takes only its first argument as the
                                 // value.
-                                argumentlist[0] = r.producedAction.assignActionExpression.arguements[0].lexicalValue;
+                                _actionCodeList.Add(method, ActionCode(r.producedAction.assignActionExpression.contextArguement[0].name,
+                                    "ApplicationObjectModel.CallType.Property", r.producedAction.assignActionExpression.propertyID,
+                                    new TypedLiteral[] { r.producedAction.assignActionExpression.arguements[0] }));
                             }
                         }
                     }
                     catch (Exception e)
                     {
                         //generally ignore the unsupported types
-                    }
-                }
-                // Joins the arguments with commas and no spaces; for example "1", "2", "3" gives
-                // 1,2,3.
-                _args = "";
-                for (int k = 0; k < argumentlist.Length; k++)
-                {
-                    if (k + 1 != argumentlist.Length)
-                    {
-                        _args = _args + argumentlist[k] + ",";
-                    }
-                    else
-                    {
-                        _args += argumentlist[k];
                     }
                 }
             }
@@ -125,6 +92,27 @@ namespace EventAbstractionAPI.CodeGenerator
             }
 
 
+        }
+
+        /// <summary>
+        /// The arguments of AOM.Execute for one action, joined with commas: for example
+        /// "xpath://TextBox1", ApplicationObjectModel.CallType.Method, "Select", "note", 4.
+        /// String values (datatypeID string in any case) become C# string literals, others stay as
+        /// written; an empty untyped value, as the table writes a call without parameters such as
+        /// open(), adds no argument.
+        /// </summary>
+        private string ActionCode(string query, string calltype, string call, TypedLiteral[] arguments)
+        {
+            string code = WrapInQuotes(query) + ", " + calltype + ", " + WrapInQuotes(call);
+            foreach (TypedLiteral argument in arguments)
+            {
+                string value = string.Equals(argument.datatypeID, "string", StringComparison.OrdinalIgnoreCase) ? WrapInQuotes(argument.lexicalValue) : argument.lexicalValue;
+                if (!string.IsNullOrEmpty(value))
+                {
+                    code += ", " + value;
+                }
+            }
+            return code;
         }
         private string WrapInQuotes(string message)
         {
