@@ -75,7 +75,7 @@ namespace EventAbstractionAPI.Tests
 
             // A choice in the Event cell's completion list shows in the cell.
             Find("txtbx&1&2").Text = "D";
-            ListBox list = (ListBox)Application.OpenForms.OfType<EventAbstractionAPI.RuleTableCtrl.Intellisense>().Last().Controls[0];
+            ListBox list = (ListBox)RuleTableCtrlTests.OpenPopup<RuleTableCtrl.Intellisense>().Controls[0];
             list.SelectedItem = "DoubleClick";
             RuleTableCtrlTests.Raise(list, "OnDoubleClick");
             Assert.Equal("DoubleClick", Find("txtbx&1&2").Text);

@@ -61,7 +61,7 @@ namespace EventAbstractionAPI.Tests
             }
         }
 
-        private T OpenPopup<T>() where T : Form
+        internal static T OpenPopup<T>() where T : Form
         {
             Application.DoEvents();
             return Application.OpenForms.OfType<T>().Last();
