@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using EventAbstractionAPI.RuleEngine;
 using Xunit;
 
@@ -90,6 +91,71 @@ namespace EventAbstractionAPI.Tests
             Receive("KeyDown");
             ExpiredWithin(600, 1);
             lock (seen) Assert.Equal(new[] { "start:KeyDown", "end:Key" }, seen);
+        }
+
+        [Fact]
+        public void ALiveOlderEventHoldsBackTheNewerExpiredOnes()
+        {
+            _algebra.Register(new SeqEvent(new TimeSpan(0, 0, 0, 0, 700), "Long", "A", "B"));
+            Receive("A", "K");
+            // K's 100 ms are over after the first runs; A's 700 ms are not.
+            Thread.Sleep(500);
+            Assert.Empty(ExpiredWithin(0, 0));
+            Thread.Sleep(400);
+            Receive("Y");
+            Assert.Equal(new[] { "A", "K" }, ExpiredWithin(1000, 2));
+        }
+
+        [Fact]
+        public void EventsReceivedOnTwoThreadsAtOnceAllExpireOnce()
+        {
+            // As 005_WindowsApplication does, the queue is listed at each start.
+            _algebra.WorkFlowStartEvent += (sender, e) => System.Diagnostics.Debug.WriteLine(Names(sender));
+            Thread[] senders = Enumerable.Range(0, 2).Select(t => new Thread(() =>
+            {
+                // Spread over several runs, so that they also arrive while a run ends.
+                for (int i = 0; i < 300; i++) { Receive("E"); Thread.Sleep(2); }
+            })).ToArray();
+            foreach (Thread sender in senders) sender.Start();
+            foreach (Thread sender in senders) sender.Join();
+            Thread.Sleep(400);
+            Receive("End");
+            Assert.Equal(600, ExpiredWithin(3000, 600).Count(name => name == "E"));
+        }
+
+        private class UnreadableRule : IComplexEvent
+        {
+            public XmlDocument Rule
+            {
+                get
+                {
+                    XmlDocument rule = new XmlDocument();
+                    rule.LoadXml("<Rule xmlns='http://schemas.microsoft.com/winfx/2006/xaml/workflow' Unknown='x' />");
+                    return rule;
+                }
+                set { }
+            }
+
+            public string FirstParameter
+            {
+                get { return "A"; }
+            }
+
+            public TimeSpan TimeOfLife { get; set; }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ARunThatFailsValidationOrTerminatesLeavesTheEngineWorking(bool unreadable)
+        {
+            // A sequence whose second type is empty matches A at the end of the queue and then
+            // takes two events where there is one: the run throws.
+            _algebra.Register(unreadable ? (IComplexEvent)new UnreadableRule() : new SeqEvent(new TimeSpan(0, 0, 0, 0, 100), "Broken", "A", ""));
+            Receive("A");
+            Thread.Sleep(400);
+            Receive("B");
+            Assert.Contains("A", ExpiredWithin(1000, 1));
         }
 
         private static string Names(object queue)

@@ -47,7 +47,7 @@ namespace EventAbstractionAPI.RuleEngine
             get
             {
                 DateTime tempTime = new DateTime();
-                if (tempTime.CompareTo(_eventTimeStamp) > 0)
+                if (tempTime.CompareTo(_eventTimeStamp) >= 0)
                     throw new Exception("Event Time Stamp Value not specified.");
                 else
                     return _eventTimeStamp;

@@ -29,6 +29,9 @@ namespace EventAbstractionAPI.RuleEngine
         private List<ICapturedEvent> _newQueue = new List<ICapturedEvent>();
         private bool _workFlowBusy = false;
         private bool _restartworkflow = false;
+        // Receive runs on the caller's thread and WorkflowCompleted on the runtime's: both take
+        // this lock for the flags and _newQueue.
+        private readonly object _lock = new object();
     
         // instantiate this before you instanicate work flow things
         private WorkflowRuntime _workflowRuntime = new WorkflowRuntime();
@@ -56,6 +59,8 @@ namespace EventAbstractionAPI.RuleEngine
         private void InitializeWorkFlow()
         {
             _workflowRuntime.WorkflowCompleted += new EventHandler<WorkflowCompletedEventArgs>(WorkflowCompleted);
+            // A run that throws ends as terminated; it is closed the same way, so the engine goes on.
+            _workflowRuntime.WorkflowTerminated += new EventHandler<WorkflowTerminatedEventArgs>(WorkflowCompleted);
         }
 
         #region IEventAlgebra Members
@@ -95,19 +100,20 @@ namespace EventAbstractionAPI.RuleEngine
         {
             // Any timestamp set by the caller is overwritten, so lifetimes count from receipt.
             capturedEvent.EventTimeStamp = DateTime.Now;
-            _newQueue.Add(capturedEvent);
-            //events triggered while workflow is busy must wait for next workflow round
-            if (_workFlowBusy)
+            lock (_lock)
             {
-                _restartworkflow = true;
-            }
-            else
-            {
+                _newQueue.Add(capturedEvent);
+                //events triggered while workflow is busy must wait for next workflow round
+                if (_workFlowBusy)
+                {
+                    _restartworkflow = true;
+                    return;
+                }
                 _workFlowBusy = true;
-                // Expiry runs on the existing queue before the new events are merged in.
-                Expire();
-                StartWorkflow();
             }
+            // Expiry runs on the existing queue before the new events are merged in.
+            Expire();
+            StartWorkflow();
         }
         #endregion
 
@@ -116,7 +122,12 @@ namespace EventAbstractionAPI.RuleEngine
 
         private void StartWorkflow()
         {
-            _queue.AddRange(_newQueue);
+            // Merged and cleared under one lock, so no event received in between is lost.
+            lock (_lock)
+            {
+                _queue.AddRange(_newQueue);
+                _newQueue.Clear();
+            }
             try
             {
                 // With no subscriber, the null delegate call throws. The catch also absorbs
@@ -124,7 +135,6 @@ namespace EventAbstractionAPI.RuleEngine
                 WorkFlowStartEvent(_queue, null);
             }
             catch (Exception) { }
-            _newQueue.Clear();
             // Remove comes first because Dictionary.Add throws on an existing key. On the first
             // run, Remove just returns false.
             _items.Remove("Value3");
@@ -145,10 +155,12 @@ namespace EventAbstractionAPI.RuleEngine
                 foreach (System.Workflow.ComponentModel.Compiler.ValidationError err in e.Errors)
                     strBuilder.AppendLine(err.ToString());
                 Console.WriteLine("Workflow Validation Errors: " + strBuilder.ToString());
+                // No run started, so none will complete: the next Receive starts again.
+                lock (_lock) _workFlowBusy = false;
             }
         }
 
-        private void WorkflowCompleted(object sender, WorkflowCompletedEventArgs e)
+        private void WorkflowCompleted(object sender, WorkflowEventArgs e)
         {
             try
             {
@@ -160,15 +172,16 @@ namespace EventAbstractionAPI.RuleEngine
             Expire();
             // Events received during the run set this flag, and they are started now instead of
             // waiting for another Receive.
-            if (_restartworkflow)
+            lock (_lock)
             {
+                if (!_restartworkflow)
+                {
+                    _workFlowBusy = false;
+                    return;
+                }
                 _restartworkflow = false;
-                StartWorkflow();
             }
-            else
-            {
-                _workFlowBusy = false;
-            }
+            StartWorkflow();
         }
 
         /// <summary>
@@ -177,16 +190,13 @@ namespace EventAbstractionAPI.RuleEngine
         private void Expire()
         {
             int lastIndex = -1;
-            // Scans from the newest event back. The first expired one found marks a cut, and every
-            // event before it is removed with it, expired or not. This relies on the queue being
-            // in arrival order.
-            for (int i = _queue.Count - 1; i >= 0; i--)
+            // Scans from the oldest event on. The expired events up to the first live one are cut,
+            // so a live event keeps the newer ones behind it and they expire in arrival order.
+            for (int i = 0; i < _queue.Count; i++)
             {
-                if (_queue[i].EventTimeStamp + GetLifeTime(_queue[i]) < DateTime.Now)
-                {
-                    lastIndex = i;
+                if (_queue[i].EventTimeStamp + GetLifeTime(_queue[i]) >= DateTime.Now)
                     break;
-                }
+                lastIndex = i;
             }
 
             if (lastIndex != -1)

@@ -9,7 +9,7 @@ namespace WorkFlowTests
     /// <summary>
     /// This is not really a test but more a document of how to set up a workflow application
     /// </summary>
-    public class Workflow
+    public class Workflow : IDisposable
     {
         private Type _type;
 
@@ -89,6 +89,14 @@ namespace WorkFlowTests
             _workflowCompleted = true;
             Console.WriteLine("Workflow completed");
 
+        }
+
+        /// <summary>
+        /// xunit disposes each test class instance: its runtime goes with it.
+        /// </summary>
+        public void Dispose()
+        {
+            _workflowRuntime.Dispose();
         }
 
         /// <summary>

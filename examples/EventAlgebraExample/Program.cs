@@ -28,7 +28,7 @@ namespace EventAlgebraExample
                 evt.EventName = name;
                 algebra.Receive(evt);
             }
-            // Events come out only while the algebra runs: give it the longest lifetime and more.
+            // Events come out only while the algebra runs, that is while it still works on the given ones.
             Thread.Sleep(3000);
         }
     }

@@ -11,9 +11,10 @@ using System.Workflow.ComponentModel.Serialization;
 
 namespace System.Workflow.Runtime
 {
-    public class WorkflowRuntime
+    public class WorkflowRuntime : IDisposable
     {
         public event EventHandler<WorkflowCompletedEventArgs> WorkflowCompleted;
+        public event EventHandler<WorkflowTerminatedEventArgs> WorkflowTerminated;
 
         public WorkflowInstance CreateWorkflow(Type workflowType, Dictionary<string, object> namedArgumentValues)
         {
@@ -62,6 +63,20 @@ namespace System.Workflow.Runtime
             if (handler != null)
                 handler(this, new WorkflowCompletedEventArgs(instance));
         }
+
+        internal void OnTerminated(WorkflowInstance instance)
+        {
+            EventHandler<WorkflowTerminatedEventArgs> handler = WorkflowTerminated;
+            if (handler != null)
+                handler(this, new WorkflowTerminatedEventArgs(instance));
+        }
+
+        /// <summary>The stand-in holds no threads or services of its own: it lets go of its subscribers.</summary>
+        public void Dispose()
+        {
+            WorkflowCompleted = null;
+            WorkflowTerminated = null;
+        }
     }
 
     public class WorkflowInstance
@@ -87,10 +102,10 @@ namespace System.Workflow.Runtime
                 {
                     _root.Run();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     // A workflow that throws is terminated and does not complete.
-                    Console.Error.WriteLine("Workflow terminated: " + e);
+                    _runtime.OnTerminated(this);
                     return;
                 }
                 _runtime.OnCompleted(this);
@@ -100,11 +115,11 @@ namespace System.Workflow.Runtime
         }
     }
 
-    public class WorkflowCompletedEventArgs : EventArgs
+    public class WorkflowEventArgs : EventArgs
     {
         private readonly WorkflowInstance _instance;
 
-        internal WorkflowCompletedEventArgs(WorkflowInstance instance)
+        internal WorkflowEventArgs(WorkflowInstance instance)
         {
             _instance = instance;
         }
@@ -112,6 +127,22 @@ namespace System.Workflow.Runtime
         public WorkflowInstance WorkflowInstance
         {
             get { return _instance; }
+        }
+    }
+
+    public class WorkflowCompletedEventArgs : WorkflowEventArgs
+    {
+        internal WorkflowCompletedEventArgs(WorkflowInstance instance)
+            : base(instance)
+        {
+        }
+    }
+
+    public class WorkflowTerminatedEventArgs : WorkflowEventArgs
+    {
+        internal WorkflowTerminatedEventArgs(WorkflowInstance instance)
+            : base(instance)
+        {
         }
     }
 }
