@@ -139,6 +139,35 @@ namespace EventAbstractionAPI.Tests
         }
 
         [Fact]
+        public void AQueryOnANewActionCanBecomeAnInvoke()
+        {
+            ReactionRule rule = NewEmptyRuleBaseWithOneRule();
+            rule.producedAction = new ProducedAction();
+            RuleFactory.Instance.addReactionRuleProducedAction(1, "//Button");
+            RuleFactory.Instance.addReactionRuleProducedAction(1, RuleFactory.ActionType.method, "Focus");
+            Assert.Equal("Focus", rule.producedAction.invokeActionExpression.operationID);
+            Assert.Equal("//Button", rule.producedAction.invokeActionExpression.contextArguement[0].name);
+        }
+
+        [Fact]
+        public void TextOutsideAsciiLoadsAsWritten()
+        {
+            RuleFactory.Instance.LoadRules(TwoRules.Replace("//Window", "//Fenêtre[@Name='Größe']"));
+            Assert.Equal("//Fenêtre[@Name='Größe']", RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList[0].conditions);
+        }
+
+        [Fact]
+        public void ARuleSetWithVariablesSerializesAndReadsBack()
+        {
+            System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(IntegrityRuleSet));
+            System.IO.StringWriter writer = new System.IO.StringWriter();
+            serializer.Serialize(writer, new IntegrityRuleSet { ruleSetID = "set1", items = new object[] { "x" }, itemsElementName = new[] { ItemsChoiceType.DataVariable } });
+            IntegrityRuleSet read = (IntegrityRuleSet)serializer.Deserialize(new System.IO.StringReader(writer.ToString()));
+            Assert.Equal("set1", read.ruleSetID);
+            Assert.Equal(new[] { ItemsChoiceType.DataVariable }, read.itemsElementName);
+        }
+
+        [Fact]
         public void PostConditionSplitsArgumentNamesFromTheClassID()
         {
             ReactionRule rule = NewEmptyRuleBaseWithOneRule();

@@ -183,9 +183,11 @@ namespace R2ML
             }
             else
             {
-                // With no expression yet, a property-assign expression is created by default. The
-                // ActionType overload can later turn it into an invoke.
+                // With no expression yet, a property-assign expression is created by default, with
+                // one empty argument, so that the ActionType overload can later turn it into an invoke.
                 rr.producedAction.assignActionExpression = new ProducedAction.AssignActionExpression();
+                rr.producedAction.assignActionExpression.arguements = new TypedLiteral[1];
+                rr.producedAction.assignActionExpression.arguements[0] = new TypedLiteral();
                 rr.producedAction.assignActionExpression.contextArguement = new ObjectVariable[1];
                 rr.producedAction.assignActionExpression.contextArguement[0] = new ObjectVariable();
                 rr.producedAction.assignActionExpression.contextArguement[0].name = actionQuery;
@@ -339,8 +341,8 @@ namespace R2ML
         /// <param name="document">string of serialized R2ML rules.</param>
         public void LoadRules(string document)
         {
-			// ASCII encoding turns every character outside ASCII into '?' before parsing.
-			System.IO.Stream stream = new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(document));
+			// Read as text, so every character reaches the parser as it is.
+			System.IO.TextReader stream = new System.IO.StringReader(document);
 			System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(R2ML.RuleBase));
 			// Replaces the whole rule base, so rule numbers issued earlier now point into the
 			// loaded list.

@@ -12,12 +12,17 @@ namespace R2ML
 	public class RuleSet {
 		
 		/// <summary>
-		/// All three element names land in this one untyped array, in document order.
+		/// All three element names land in this one untyped array, in document order;
+		/// itemsElementName says which name each entry has.
 		/// </summary>
 		[XmlElement("GenericVariable")]
 		[XmlElement("ObjectVariable")]
 		[XmlElement("DataVariable")]
+		[XmlChoiceIdentifier("itemsElementName")]
 		public object[] items;
+
+		[XmlIgnore]
+		public ItemsChoiceType[] itemsElementName;
 		
 		/// <summary>
 		/// ruleSetID, externalVocabularyID and externalVocabularyLanguage are written as
@@ -108,6 +113,13 @@ namespace R2ML
 		#endregion
 	}
 	#endregion
+	
+	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.rewerse.net/I1/2006/R2ML", IncludeInSchema=false)]
+	public enum ItemsChoiceType {
+		GenericVariable,
+		ObjectVariable,
+		DataVariable,
+	}
 	
 	#region Rule
 	/// <summary>
