@@ -81,6 +81,8 @@ namespace EventAbstractionAPI.Tests
         [Fact]
         public void EmptyTextOffersALinkThatCreatesADocumentOfOneRule()
         {
+            // Shown twice, the link still creates one rule.
+            _table.updateUI("");
             _table.updateUI("");
             Control link = Named("click here");
             Assert.StartsWith("The Document appears empty", Named("The Document appears empty to generate a new document ").Text);
@@ -156,6 +158,27 @@ namespace EventAbstractionAPI.Tests
             Assert.Equal(new[] { "//Button", "DoubleClick", "//Window", "//TextBox", "Text", "\"hi\", 5" },
                 Enumerable.Range(1, 6).Select(c => Cell(3, c).Text));
             Assert.Contains("classID=\"Person\"", xml);
+        }
+
+        [Fact]
+        public void AHostThatShowsTheTableAgainAfterEachEditKeepsItWorking()
+        {
+            _table.ViewUpdateOccured += () => _table.updateUI(_table.getXML());
+            _table.updateUI(R2MLTests.TwoRules);
+            Control firstCell = Cell(1, 3);
+
+            ((Button)Cell(1, 1)).PerformClick();
+            Options options = OpenPopup<Options>();
+            options.xpathExpression = "//Button";
+            Raise(options, "OnDeactivate");
+            Assert.Equal("//Button", Cell(1, 1).Text);
+            Assert.True(firstCell.IsDisposed);
+
+            // Each keystroke in the Event cell replaces the completion window.
+            Cell(1, 2).Text = "C";
+            Cell(1, 2).Text = "Cl";
+            Assert.Single(Application.OpenForms.OfType<Intellisense>());
+            Assert.Equal("Cl", Cell(1, 2).Text);
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace EventAbstractionAPI.RuleTableCtrl
 
         private Label errorlabel = new Label();
         private LinkLabel errorlinkLabel = new LinkLabel();
+        private EventHandler _errorLinkClick;
 
         private int _drawnRuleCount = 0;
         private bool _columnshidden = true;
@@ -70,8 +71,13 @@ namespace EventAbstractionAPI.RuleTableCtrl
 
             tableLayoutPanel1.SuspendLayout();
             // Clearing removes the designer header labels too, so header labels are recreated for
-            // row 0. Suspending layout avoids a relayout for every added control.
+            // row 0. Suspending layout avoids a relayout for every added control. The removed
+            // controls are disposed, so their window handles are released.
+            Control[] removed = new Control[tableLayoutPanel1.Controls.Count];
+            tableLayoutPanel1.Controls.CopyTo(removed, 0);
             tableLayoutPanel1.Controls.Clear();
+            foreach (Control control in removed)
+                control.Dispose();
 
             #region Create a new group of layout controls
 
@@ -405,6 +411,9 @@ namespace EventAbstractionAPI.RuleTableCtrl
 					ViewUpdateOccured();
 					break;
                 case 2: // Event
+                    // The window of the previous keystroke closes before a new one opens.
+                    if (_intellisense != null)
+                        _intellisense.Close();
                     _intellisense = new Intellisense(RuleNumber, column);
                     _intellisense.List_KeyPressed += new System.Windows.Forms.KeyPressEventHandler(Intellisense_PreviewKeyDown);
                     _intellisense.List_DoubleClicked += new EventHandler(Intellisense_DoubleClick);
@@ -624,11 +633,15 @@ namespace EventAbstractionAPI.RuleTableCtrl
 
 			if (ctrl != null)
 			{
-				((TextBox)ctrl).Focus();
-				((TextBox)ctrl).DeselectAll();
+				ctrl.Focus();
+				// The event and action source cells are buttons: only a text box has a cursor.
+				TextBox box = ctrl as TextBox;
+				if (box == null)
+					return;
+				box.DeselectAll();
 
 				// Move the cursor to end of text
-				((TextBox)ctrl).SelectionStart = ((TextBox)ctrl).Text.Length;
+				box.SelectionStart = box.Text.Length;
 			}
 		}
 
@@ -707,19 +720,22 @@ namespace EventAbstractionAPI.RuleTableCtrl
             errorlinkLabel.Left = errorlabel.Left + errorlabel.Width;
             errorlinkLabel.Top = errorlabel.Top;
 
+            // The link runs only the handler of the error shown now.
+            errorlinkLabel.Click -= _errorLinkClick;
             switch (type)
             {
                 case UpdateErrorType.EmptyDocument:
-                    errorlinkLabel.Click += (e,k)=>{ CreateNewDocument(); };
+                    _errorLinkClick = (e,k)=>{ CreateNewDocument(); };
                     break;
                 case UpdateErrorType.InvalidR2ML:
-                    errorlinkLabel.Click += (e,k)=>{ errorlabel.Text += "Stack Trace Goes here"; };
+                    _errorLinkClick = (e,k)=>{ errorlabel.Text += "Stack Trace Goes here"; };
                     break;
                 case UpdateErrorType.Message:
                     throw new Exception("Method not implemented yet");
                 default:
                     throw new Exception("Unexpected Update Error Type");
             }
+            errorlinkLabel.Click += _errorLinkClick;
         }
 
         private void CreateNewDocument()
