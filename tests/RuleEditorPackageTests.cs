@@ -55,6 +55,7 @@ namespace EventAbstractionAPI.Tests
             ((Button)Named("Add Rule")).PerformClick();
             Find("txtbx&3&5").Text = "open()";
             _shell.EditorWindow.Close();
+            Assert.True(((Control)_shell.Pane).IsDisposed);
 
             RuleFactory.Instance.LoadRules(File.ReadAllText(_file));
             Assert.Equal(3, RuleFactory.Instance.ruleBase.ruleSet.reactionRuleList.Count);

@@ -184,10 +184,11 @@ namespace Microsoft.Xml.Designers {
 
               // Generate the Rule Table
               try {
-                  // An XmlException from malformed text leaves CreatePaneWindow before the window
-                  // is parented and before hwnd is returned.
+                  // An exception from the text leaves CreatePaneWindow before the window is
+                  // parented and before hwnd is returned, and the buffer events are unadvised.
                   this.ruleTableCtrl1.updateUI(text);
-              } catch (XmlException) {
+              } catch (Exception) {
+                  AdviseTextLinesEvents(false);
                   throw;
               }
 
@@ -417,7 +418,8 @@ namespace Microsoft.Xml.Designers {
                   cookie = 0;
               }
           }
-          IVsTextManager tm = (IVsTextManager)this.GetService(typeof(SVsTextManager));
+          // The pane is not sited as a component: the shell's services come through SetSite.
+          IVsTextManager tm = (IVsTextManager)vsServiceProvider.GetService(typeof(SVsTextManager));
           if (tm != null) {
               if (subscribe) {
                   tm.RegisterIndependentView(this, buffer);
@@ -509,12 +511,13 @@ namespace Microsoft.Xml.Designers {
 
       #region IDisposable Members
       /// <summary>
-      /// Only explicit disposal detaches from the buffer.
+      /// Only explicit disposal detaches from the buffer; the control itself is disposed either way.
       /// </summary>
       protected override void Dispose(bool disposing) {
           if (disposing) {
               AdviseTextLinesEvents(false);
           }
+          base.Dispose(disposing);
       }
       #endregion
 
