@@ -83,12 +83,12 @@ namespace EventAbstractionAPI.ApplicationObjectModel
             SpecifyTree.Instance.addTier(name);
         }
 
-        public void addViewChild(string TierName, string Childname, object instance)
+        public void addViewChild(string TierName, string Childname, object instance, object parent = null)
         {
-            SpecifyTree.Instance.addTierChild(TierName, Childname, instance);
+            SpecifyTree.Instance.addTierChild(TierName, Childname, instance, parent);
 
-            // Windows and controls are children by their Name, so unnamed ones share the empty
-            // name and later inserts match all of them.
+            // Windows and controls are named by their Name, and each child goes under its own
+            // parent's node, so unnamed controls that share the empty name keep their own children.
             IEnumerator children = System.Windows.LogicalTreeHelper.GetChildren((FrameworkElement)instance).GetEnumerator();
             while (children.MoveNext())
             {
@@ -98,7 +98,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
                     // Non-FrameworkElement logical children, such as strings, fail the cast and
                     // are skipped with their subtrees.
                     FrameworkElement frameworkElementChild = (FrameworkElement)children.Current;
-                    addViewChild(Childname, frameworkElementChild.Name, frameworkElementChild);
+                    addViewChild(Childname, frameworkElementChild.Name, frameworkElementChild, instance);
                 }
                 catch (Exception)
                 {
@@ -221,7 +221,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
                 }
                 else
                 {
-                    ((Type)item).GetMethod(call).Invoke(null, args);
+                    ((Type)item).GetProperty(call).SetValue(null, args[0], null);
                 }
             }
         }

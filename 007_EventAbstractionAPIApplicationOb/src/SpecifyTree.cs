@@ -48,18 +48,19 @@ namespace EventAbstractionAPI.ApplicationObjectModel
             Globals.Instance.ApplicationNode.Children.AddLast(viewNode);
         }
 
-        internal void addTierChild(string TierName, string Childname, object instance)
+        internal void addTierChild(string TierName, string Childname, object instance, object parent = null)
         {
-            findParentThenAddChild(Globals.Instance.ApplicationNode, TierName, Childname, instance);
+            findParentThenAddChild(Globals.Instance.ApplicationNode, TierName, Childname, instance, parent);
         }
 
         /// <summary>
         /// Adds the child under every node whose name equals TierName, so duplicate names get one
-        /// copy each; nothing is added when no node matches.
+        /// copy each; nothing is added when no node matches. Given a parent, the child goes only
+        /// under the node that holds that parent object itself.
         /// </summary>
-        internal void findParentThenAddChild(myTreeNodeClass currentNode, string TierName, string Childname, object instance)
+        internal void findParentThenAddChild(myTreeNodeClass currentNode, string TierName, string Childname, object instance, object parent = null)
         {
-            if (currentNode.name == TierName)
+            if (parent == null ? currentNode.name == TierName : currentNode.value == parent)
             {
                 // Matching stops descent here, so a same-named node beneath a match does not
                 // receive the child.
@@ -69,7 +70,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
             {
                 foreach (myTreeNodeClass node in currentNode.Children)
                 {
-                    findParentThenAddChild(node, TierName, Childname, instance);
+                    findParentThenAddChild(node, TierName, Childname, instance, parent);
                 }
             }
         }
@@ -113,16 +114,14 @@ namespace EventAbstractionAPI.ApplicationObjectModel
                         MethodInfo[] methods = type.GetMethods();
                         foreach (MethodInfo methodInfo in methods)
                         {
-                            // Parents are found by the type's short name, so a method or property
-                            // also lands under any other node with that name, such as a control or
-                            // member of the same name.
-                            findParentThenAddChild(Globals.Instance.ApplicationNode, type.Name, methodInfo.Name, methodInfo);
+                            // The parent is the type's own node, not any node that shares its name.
+                            findParentThenAddChild(Globals.Instance.ApplicationNode, type.Name, methodInfo.Name, methodInfo, type);
                         }
 
                         PropertyInfo[] properites = type.GetProperties();
                         foreach (PropertyInfo propertyInfo in properites)
                         {
-                            findParentThenAddChild(Globals.Instance.ApplicationNode, type.Name, propertyInfo.Name, propertyInfo);
+                            findParentThenAddChild(Globals.Instance.ApplicationNode, type.Name, propertyInfo.Name, propertyInfo, type);
                         }
                     }
                 }

@@ -40,12 +40,12 @@ namespace EventAbstractionAPI.ApplicationObjectModel
         }
 
         /// <summary>
-        /// Positions are compared by this node's name against the other navigator's Value, so two
-        /// nodes are treated as the same when a name equals a value text.
+        /// Two navigators are at the same position when they stand on the same tree node.
         /// </summary>
         public override bool IsSamePosition(XPathNavigator other)
         {
-            bool thisIsSame = this._currentNode.name == other.Value;
+            XPathNav otherNav = other as XPathNav;
+            bool thisIsSame = otherNav != null && this._currentNode == otherNav._currentNode;
             return thisIsSame;
         }
 
@@ -74,21 +74,17 @@ namespace EventAbstractionAPI.ApplicationObjectModel
         }
 
         /// <summary>
-        /// Only moves forward through later siblings; if the target is elsewhere the navigator is
-        /// left on the last sibling.
+        /// Moves to the node of another navigator over this tree, wherever it is; any other
+        /// navigator leaves this one where it was.
         /// </summary>
         public override bool MoveTo(XPathNavigator other)
         {
-            if (other.IsSamePosition(this))
-                return true;
+            XPathNav otherNav = other as XPathNav;
+            if (otherNav == null)
+                return false;
 
-            while (MoveToNext())
-            {
-                if (other.IsSamePosition(this))
-                    return true;
-            }
-
-            return other.IsSamePosition(this);
+            this._currentNode = otherNav._currentNode;
+            return true;
         }
 
         /// <summary>
@@ -98,6 +94,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
         public override bool MoveToFirstAttribute()
         {
             this._previousNode = this._currentNode;
+            myTreeNodeClass startNode = this._currentNode;
 
             if (!this.MoveToFirstChild())
             {
@@ -105,11 +102,12 @@ namespace EventAbstractionAPI.ApplicationObjectModel
                 return false;
             }
 
-            // Skips leading element children until the first leaf is found.
+            // Skips leading element children until the first leaf is found. MoveToNext overwrites
+            // _previousNode, so a failed search goes back to startNode.
             while (!(this._currentNode.NodeType == XPathNodeType.Attribute))
                 if (!this.MoveToNext())
                 {
-                    this._currentNode = this._previousNode;
+                    this._currentNode = startNode;
                     return false;
                 }
 
@@ -170,9 +168,10 @@ namespace EventAbstractionAPI.ApplicationObjectModel
 
         public override bool MoveToNextAttribute()
         {
-            // Saved so a failed search restores the starting attribute; a later MoveToNext
-            // overwrites this field otherwise.
+            // startNode restores the starting attribute after a failed search; MoveToNext
+            // overwrites _previousNode.
             this._previousNode = this._currentNode;
+            myTreeNodeClass startNode = this._currentNode;
 
             if (!this.MoveToNext())
             {
@@ -183,7 +182,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
             while (!(this._currentNode.NodeType == XPathNodeType.Attribute))
                 if (!this.MoveToNext())
                 {
-                    this._currentNode = this._previousNode;
+                    this._currentNode = startNode;
                     return false;
                 }
 

@@ -58,9 +58,9 @@ namespace MastersLibrary_ObjectModel
         /// <summary>
         /// Within a tier, can make as many children as wanted. These might be equated to the MVC classes
         /// </summary>
-        public void addViewChild(string TierName, string Childname, object instance)
+        public void addViewChild(string TierName, string Childname, object instance, object parent = null)
         {
-            SpecifyTree.Instance.addTierChild(TierName, Childname, instance);
+            SpecifyTree.Instance.addTierChild(TierName, Childname, instance, parent);
             System.Windows.Controls.UIElementCollection uie = null;
             bool isParentPanel;
             try
@@ -77,32 +77,31 @@ namespace MastersLibrary_ObjectModel
             {
                 foreach (System.Windows.FrameworkElement element in uie)
                 {
-                    this.addViewChild(Childname, element.Name, element);
+                    // Under this control's own node, not every node of the same name.
+                    this.addViewChild(Childname, element.Name, element, instance);
                 }
             }
         }
 
         /// <summary>
         /// The query has the form "Type:expression", where Type is a QueryType name and case is
-        /// ignored. TrimStart removes characters, not a prefix. For example, "XPath:/View" loses
-        /// "XPath:" and would also lose a leading 't' or 'h' from the expression.
+        /// ignored. For example, "XPath:/View" runs "/View".
         /// </summary>
         private List<string> getQueryResultSet(string query)
         {
             List<string> returnList = new List<string>();
             string queryDigit = query.Split(':')[0];
-            string queryString = query.TrimStart((queryDigit + ":").ToCharArray());
+            string queryString = query.Length > queryDigit.Length ? query.Substring(queryDigit.Length + 1) : string.Empty;
             ApplicationObjectModel.QueryType myquerytype = (QueryType)Enum.Parse(typeof(ApplicationObjectModel.QueryType), queryDigit, true);
             switch (myquerytype)
             {
                 case QueryType.XPath:
                     XPathNodeIterator xp = SpecifyTree.Instance.XPathQuery(queryString);
-                    // Reads Current before the first MoveNext, so the context node is added as
-                    // well.
-                    do
+                    // Current is read after each MoveNext, so only the selected nodes are added.
+                    while (xp.MoveNext())
                     {
                         returnList.Add(xp.Current.Name.ToString());
-                    } while (xp.MoveNext());
+                    }
                     break;
                 default:
                     throw new Exception("Query type unknown, or not implemented yet");

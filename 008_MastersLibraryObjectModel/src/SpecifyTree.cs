@@ -49,18 +49,19 @@ namespace MastersLibrary_ObjectModel
         /// <summary>
         /// Here a node is fully specified, and it's type builds a runnable tree of the entire application
         /// </summary>
-        internal void addTierChild(string TierName, string Childname, object instance)
+        internal void addTierChild(string TierName, string Childname, object instance, object parent = null)
         {
-            findParentThenAddChild(Globals.Instance.ApplicationNode, TierName, Childname, instance);
+            findParentThenAddChild(Globals.Instance.ApplicationNode, TierName, Childname, instance, parent);
         }
 
         /// <summary>
-        /// A depth-first search that adds the child under every node whose name equals TierName. It
-        /// adds none if nothing matches, and it does not search below a node that matched.
+        /// A depth-first search that adds the child under every node whose name equals TierName, or,
+        /// given a parent, under the node that holds that parent object itself. It adds none if
+        /// nothing matches, and it does not search below a node that matched.
         /// </summary>
-        internal void findParentThenAddChild(myTreeNodeClass currentNode, string TierName, string Childname, object instance)
+        internal void findParentThenAddChild(myTreeNodeClass currentNode, string TierName, string Childname, object instance, object parent = null)
         {
-            if (currentNode.name == TierName)
+            if (parent == null ? currentNode.name == TierName : currentNode.value == parent)
             {
                 currentNode.Children.AddLast(new myTreeNodeClass(Childname, instance, currentNode));
             }
@@ -68,7 +69,7 @@ namespace MastersLibrary_ObjectModel
             {
                 foreach (myTreeNodeClass mtnc in currentNode.Children)
                 {
-                    findParentThenAddChild(mtnc, TierName, Childname, instance);
+                    findParentThenAddChild(mtnc, TierName, Childname, instance, parent);
                 }
             }
         }

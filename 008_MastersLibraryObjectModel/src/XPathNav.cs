@@ -46,12 +46,12 @@ namespace MastersLibrary_ObjectModel
         }
 
         /// <summary>
-        /// Compares this node's name with the other navigator's Value, not with its position. Two
-        /// different nodes that share a name count as the same position.
+        /// Two navigators are at the same position when they stand on the same tree node.
         /// </summary>
         public override bool IsSamePosition(XPathNavigator other)
         {
-            bool dane = _currentNode.name == other.Value;
+            XPathNav otherNav = other as XPathNav;
+            bool dane = otherNav != null && _currentNode == otherNav._currentNode;
             return dane;
         }
 
@@ -76,23 +76,18 @@ namespace MastersLibrary_ObjectModel
         }
 
         /// <summary>
-        /// Walks forward through the following siblings only, checking each against other. If other
-        /// is not at or after the start, the navigator ends on the last sibling.
+        /// Moves to the node of another navigator over this tree, wherever it is; any other
+        /// navigator leaves this one where it was.
         /// </summary>
         public override bool MoveTo(XPathNavigator other)
         {
-            if (other.IsSamePosition(this))
+            XPathNav otherNav = other as XPathNav;
+            if (otherNav == null)
             {
-                return true;
+                return false;
             }
-            while (MoveToNext())
-            {
-                if (other.IsSamePosition(this))
-                {
-                    return true;
-                }
-            }
-            return other.IsSamePosition(this);
+            _currentNode = otherNav._currentNode;
+            return true;
         }
 
         /// <summary>
