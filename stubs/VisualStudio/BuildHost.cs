@@ -32,11 +32,16 @@ namespace VisualStudio
             project.Setup(p => p.ProjectItems).Returns(Items(_root));
             _dte.Setup(d => d.Events.BuildEvents).Returns(_buildEvents.Object);
             _dte.Setup(d => d.Events.SolutionEvents).Returns(new Mock<SolutionEvents>().Object);
-            _dte.Setup(d => d.Solution.Projects.Item(It.IsAny<object>())).Returns((object name) =>
+            Mock<Solution> solution = new Mock<Solution>();
+            solution.Setup(s => s.Projects.Item(It.IsAny<object>())).Returns((object name) =>
             {
                 if (!Equals(name, _root.Name)) throw new ArgumentException("No project " + name);
                 return project.Object;
             });
+            // Item templates are kept under the host's install folder, as Visual Studio keeps its own.
+            solution.As<Solution2>().Setup(s => s.GetProjectItemTemplate(It.IsAny<string>(), It.IsAny<string>()))
+                .Returns((string name, string language) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ItemTemplates", language, name));
+            _dte.Setup(d => d.Solution).Returns(solution.Object);
         }
 
         /// <summary>Connects the add-in, builds the project and saves what changed.</summary>
@@ -72,16 +77,29 @@ namespace VisualStudio
                 get { return System.IO.Path.GetFileName(Path); }
             }
 
+            /// <summary>
+            /// As in Visual Studio, a file's code-behind (Window1.xaml.cs for Window1.xaml) is an item
+            /// of that file rather than of the folder.
+            /// </summary>
             internal List<ProjectFile> Children
             {
                 get
                 {
                     if (_children == null)
-                        _children = !IsFolder || !Directory.Exists(Path) ? new List<ProjectFile>()
-                            : Directory.GetDirectories(Path).Select(d => new ProjectFile(d, true))
-                                .Concat(Directory.GetFiles(Path).Select(f => new ProjectFile(f, false))).ToList();
+                    {
+                        string folder = IsFolder ? Path : System.IO.Path.GetDirectoryName(Path);
+                        _children = !Directory.Exists(folder) ? new List<ProjectFile>()
+                            : (IsFolder ? Directory.GetDirectories(Path).Select(d => new ProjectFile(d, true)) : Enumerable.Empty<ProjectFile>())
+                                .Concat(Directory.GetFiles(folder).Where(f => Owner(f) == (IsFolder ? null : Path)).Select(f => new ProjectFile(f, false))).ToList();
+                    }
                     return _children;
                 }
+            }
+
+            private static string Owner(string file)
+            {
+                string owner = System.IO.Path.ChangeExtension(file, null);
+                return File.Exists(owner) ? owner : null;
             }
 
             internal string Text
@@ -125,7 +143,7 @@ namespace VisualStudio
             });
             items.Setup(i => i.AddFolder(It.IsAny<string>(), It.IsAny<string>()))
                 .Returns((string name, string kind) => Add(folder, new ProjectFile(Path.Combine(folder.Path, name), true)));
-            // The template is copied when it is there; Visual Studio 2005's path is not, and the item starts empty.
+            // The template is copied when it is there; the host ships none, and the item starts empty.
             items.Setup(i => i.AddFromTemplate(It.IsAny<string>(), It.IsAny<string>()))
                 .Returns((string template, string name) =>
                 {

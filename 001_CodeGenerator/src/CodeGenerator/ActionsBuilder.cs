@@ -42,8 +42,8 @@ namespace CodeGenerator
             {
                 try
                 {
-                    // The name is added before the action is read, so a rule that fails, or has
-                    // neither action kind, leaves the two lists with different lengths.
+                    // The name is added before the action is read; a rule that fails, or has neither
+                    // action kind, gets an empty statement below, so the two lists stay in step.
                     _actionList.Add(rule.Documentation.SourceCode.MethodInstance.Name);
                     if (rule.producedAction.invokeActionExpression != null)
                     {
@@ -57,11 +57,11 @@ namespace CodeGenerator
                             {
                                 parameters += ", ";
                             }
-                            // Only string values are quoted, and their contents are inserted
-                            // unescaped; other types are written out literally.
+                            // Only string values are quoted, with their backslashes and quotes
+                            // escaped; other types are written out literally.
                             if (rule.producedAction.invokeActionExpression.arguements[i].datatypeID.ToLower() == "string")
                             {
-                                parameters = parameters + "\"" + rule.producedAction.invokeActionExpression.arguements[i].lexicalValue + "\"";
+                                parameters = parameters + "\"" + Escape(rule.producedAction.invokeActionExpression.arguements[i].lexicalValue) + "\"";
                             }
                             else
                             {
@@ -79,7 +79,7 @@ namespace CodeGenerator
                         string parameters = rule.producedAction.assignActionExpression.arguements[0].lexicalValue;
                         if (rule.producedAction.assignActionExpression.arguements[0].datatypeID.ToLower() == "string")
                         {
-                            _actionCodeList.Add(operationID + " = \"" + parameters + "\";");
+                            _actionCodeList.Add(operationID + " = \"" + Escape(parameters) + "\";");
                         }
                         else
                         {
@@ -90,7 +90,16 @@ namespace CodeGenerator
                 catch (Exception)
                 {
                 }
+                if (_actionCodeList.Count < _actionList.Count)
+                {
+                    _actionCodeList.Add("");
+                }
             }
+        }
+
+        private static string Escape(string value)
+        {
+            return (value ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
     }

@@ -55,11 +55,14 @@ namespace CodeGenerator
                             break;
                         }
                     }
-                    // Creates the output folder if it is absent; the lookups that follow still
-                    // expect Event_Loop.cs and Actions.cs to already exist in it.
+                    // Creates the output folder if it is absent, with Event_Loop.cs and Actions.cs from
+                    // the C# class item template of the Visual Studio that runs the add-in.
                     if (!hasComponent)
                     {
-                        project.ProjectItems.AddFolder("Event_Handling", null);
+                        string classTemplate = ((Solution2)_applicationObject.Solution).GetProjectItemTemplate("Class.zip", "CSharp");
+                        ProjectItems folder = project.ProjectItems.AddFolder("Event_Handling", null).ProjectItems;
+                        folder.AddFromTemplate(classTemplate, "Event_Loop.cs");
+                        folder.AddFromTemplate(classTemplate, "Actions.cs");
                     }
             
                     Document doc = project.ProjectItems.Item("Event_Handling").ProjectItems.Item("Event_Loop.cs").Document;
@@ -79,6 +82,12 @@ namespace CodeGenerator
                     ui.OverwriteFileContents(eb.GenerateCode(), doc);
 
                     doc = project.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Document;
+                    // Opened as text first when it is not open in the editor, as Event_Loop.cs is.
+                    if (doc == null)
+                    {
+                        project.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Open(Constants.vsViewKindTextView);
+                        doc = project.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Document;
+                    }
 
                     ActionsBuilder ab = new ActionsBuilder();
                     ui.OverwriteFileContents(ab.GenerateCode(), doc);

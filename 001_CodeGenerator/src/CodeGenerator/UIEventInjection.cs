@@ -38,8 +38,8 @@ namespace CodeGenerator
         }
 
         /// <summary>
-        /// Recurses into items whose name has no dot and treats them as folders; only names ending
-        /// in ".cs" are inspected.
+        /// Recurses into items whose name has no dot or that hold items of their own, such as a
+        /// window's markup with its code-behind; only names ending in ".cs" are inspected.
         /// </summary>
         internal void GetAFile(ProjectItem item)
         {
@@ -47,7 +47,7 @@ namespace CodeGenerator
             {
                 //Process sub folders and files
                 string[] arrFileName = citemInProject.Name.Split(new char[] { '.' });
-                if (arrFileName.Length == 1)
+                if (arrFileName.Length == 1 || citemInProject.ProjectItems.Count > 0)
                 {
                     GetAFile(citemInProject);
                 }
@@ -96,7 +96,10 @@ namespace CodeGenerator
                 }
             }
 
-            CodeElement element = this._codeElements.Item(this._codeElements.Count);
+            if (this._codeElements.Count > 0)
+            {
+                CodeElement element = this._codeElements.Item(this._codeElements.Count);
+            }
         }
 
         private string _namespace = "";

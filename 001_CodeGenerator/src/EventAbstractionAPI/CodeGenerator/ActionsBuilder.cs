@@ -116,7 +116,8 @@ namespace EventAbstractionAPI.CodeGenerator
         }
         private string WrapInQuotes(string message)
         {
-            return "\"" + message + "\"";
+            // Backslashes and quotes are escaped, so the literal holds the text as written.
+            return "\"" + (message ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
 

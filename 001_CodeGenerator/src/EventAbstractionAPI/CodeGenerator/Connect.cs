@@ -64,6 +64,8 @@ namespace EventAbstractionAPI.CodeGenerator
                     if (!fileExists)
                         proj.ProjectItems.AddFolder("Event_Handling", null);
 
+                    // The C# class item template of the Visual Studio that runs the add-in, wherever it is installed.
+                    string classTemplate = ((Solution2)_applicationObject.Solution).GetProjectItemTemplate("Class.zip", "CSharp");
                     EnvDTE.Document loop_doc = null;
                     try
                     {
@@ -79,9 +81,9 @@ namespace EventAbstractionAPI.CodeGenerator
                     }
                     catch (ArgumentException a)
                     {
-                        // Creates the file from the stock C# class template under a fixed install
-                        // path, then opens it so a Document exists to write into.
-                        proj.ProjectItems.Item("Event_Handling").ProjectItems.AddFromTemplate(@"C:\Program Files (x86)\Microsoft Visual Studio 8\Common7\IDE\NewFileItems\csharpclass.cs", "Event_Loop.cs");
+                        // Creates the file from the C# class template, then opens it so a Document
+                        // exists to write into.
+                        proj.ProjectItems.Item("Event_Handling").ProjectItems.AddFromTemplate(classTemplate, "Event_Loop.cs");
                         proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Event_Loop.cs").Open(EnvDTE.Constants.vsViewKindCode);
                         loop_doc = proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Event_Loop.cs").Document;
 
@@ -110,7 +112,7 @@ namespace EventAbstractionAPI.CodeGenerator
                     }
                     catch (ArgumentException b)
                     {
-                        proj.ProjectItems.Item("Event_Handling").ProjectItems.AddFromTemplate(@"C:\Program Files (x86)\Microsoft Visual Studio 8\Common7\IDE\NewFileItems\csharpclass.cs", "Actions.cs");
+                        proj.ProjectItems.Item("Event_Handling").ProjectItems.AddFromTemplate(classTemplate, "Actions.cs");
                         proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Open(EnvDTE.Constants.vsViewKindCode);
                         act_doc = proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Document;
 

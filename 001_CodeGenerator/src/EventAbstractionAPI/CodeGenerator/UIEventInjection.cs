@@ -44,8 +44,8 @@ namespace EventAbstractionAPI.CodeGenerator
         #region Private Methods
 
         /// <summary>
-        /// Recurses into items whose name has no dot, treating them as folders; only names ending
-        /// in ".cs" are inspected.
+        /// Recurses into items whose name has no dot or that hold items of their own, such as a
+        /// window's markup with its code-behind; only names ending in ".cs" are inspected.
         /// </summary>
         internal void GetAFile(ProjectItem item)
         {
@@ -53,7 +53,7 @@ namespace EventAbstractionAPI.CodeGenerator
             foreach (ProjectItem i in item.ProjectItems)
             {
                 fileName = i.Name.Split('.');
-                if (fileName.Length == 1)
+                if (fileName.Length == 1 || i.ProjectItems.Count > 0)
                 {
                     GetAFile(i);
                 }
@@ -96,7 +96,8 @@ namespace EventAbstractionAPI.CodeGenerator
                     }
                 }
             }
-            _codeElements.Item(_codeElements.Count);
+            if (_codeElements.Count > 0)
+                _codeElements.Item(_codeElements.Count);
         }
 
         /// <summary>
