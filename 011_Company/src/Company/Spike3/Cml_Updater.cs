@@ -48,10 +48,13 @@ namespace Company.Spike3
             EnvDTE.ProjectItem cmlFile = vsProject.Project.ProjectItems.Item("Form1.cml");
             // The file is read from disk, so edits in the open editor that are not yet saved are
             // not seen.
-            StreamReader reader = new StreamReader(cmlFile.Document.Path + "Form1.cml");
-            XmlSerializer xs = new XmlSerializer(typeof(rulelist));
-            MemoryStream memstream = new MemoryStream(
+            MemoryStream memstream;
+            using (StreamReader reader = new StreamReader(cmlFile.Document.Path + "Form1.cml"))
+            {
+                memstream = new MemoryStream(
                          Encoding.UTF8.GetBytes(reader.ReadToEnd()));
+            }
+            XmlSerializer xs = new XmlSerializer(typeof(rulelist));
             rulelist serializedobj = (rulelist)xs.Deserialize(memstream);
 
             return serializedobj; 
@@ -72,14 +75,14 @@ namespace Company.Spike3
             XmlSerializer xs = new XmlSerializer(typeof(rulelist));
             xs.Serialize(memstream, rules);
 
-            // The new XML replaces the whole document through the selection.
+            // The whole document is selected and emptied.
             doc.Selection.SelectAll();
 
             memstream.Position = 0;
             string xml = new StreamReader(memstream).ReadToEnd();
-            doc.Selection.Text = xml;
+            doc.Selection.Delete();
             
-            // The same XML is then inserted again at the document start.
+            // The new XML is then written once, at the document start.
             doc.CreateEditPoint(doc.StartPoint).Insert(xml);
         }
 
@@ -91,12 +94,10 @@ namespace Company.Spike3
             rulelist rules = getRuleObject();
             rulelistRule Rule = new rulelistRule();
             Rule.id = id.ToString();
-            // The array length equals id, so id must be at least 2 and rules must already hold two
-            // items. With id=5, slots 2 and 3 stay null and the rule goes in slot 4.
-            object[] ruleItems = new object[id];
-            ruleItems[0] = (rulelistRule)rules.Items[0];
-            ruleItems[1] = rules.Items[1];
-            ruleItems[id-1] = Rule;
+            // Every rule already in the file is kept, and the new rule follows them.
+            object[] ruleItems = new object[rules.Items.Length + 1];
+            rules.Items.CopyTo(ruleItems, 0);
+            ruleItems[ruleItems.Length - 1] = Rule;
             rules.Items = ruleItems;
 
             setRuleObject(rules);

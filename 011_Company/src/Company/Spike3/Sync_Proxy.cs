@@ -43,6 +43,11 @@ namespace Company.Spike3
             subscribers.Add(updateableObject);
         }
 
+        public void Unsubscribe(IUpdate updateableObject)
+        {
+            subscribers.Remove(updateableObject);
+        }
+
         public void RuleCreated(int id, IUpdate updateableObject)
         {
             foreach (IUpdate subscriber in Others(updateableObject))

@@ -196,9 +196,8 @@ namespace Microsoft.Xml.Designers {
           Win32Methods.SetParent(Handle, hwndParent);
 
           hwnd = this.Handle;
-          // Width is cx - x and height is cy - y. For x=0, y=0, cx=800, cy=600 the pane becomes
-          // 800 x 600.
-          this.Size = new Size(cx - x, cy - y);
+          // cx and cy are the pane's width and height.
+          this.Size = new Size(cx, cy);
         return VSConstants.S_OK;
       }
       #endregion

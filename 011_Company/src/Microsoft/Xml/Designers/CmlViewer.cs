@@ -226,20 +226,21 @@ namespace Microsoft.Xml.Designers
             buffer.GetLineText(0, 0, count - 1, lineLength, out txt);
             try
             {
-                // A malformed document throws XmlException here and the pane is never created,
-                // because SetParent below is not reached.
+                // A document that cannot be shown throws here and the pane is never created,
+                // because SetParent below is not reached; the text lines events are unadvised.
                 ruleTableCtrl1.updateUI(txt);
             }
-            catch (XmlException)
+            catch (Exception)
             {
+                this.AdviseTextLinesEvents(false);
                 throw;
             }
             // Reparents this WinForms control into the window supplied by the shell and hands its
             // handle back as the pane.
             Win32Methods.SetParent(this.Handle, hwndParent);
             hwnd = this.Handle;
-            // Size is computed as cx - x by cy - y; with x = 10 and cx = 600 the width is 590.
-            this.Size = new System.Drawing.Size(cx - x, cy - y);
+            // cx and cy are the pane's width and height.
+            this.Size = new System.Drawing.Size(cx, cy);
             return 0;
         }
 
@@ -636,6 +637,7 @@ namespace Microsoft.Xml.Designers
                 // objects must not be touched during finalization.
                 this.AdviseTextLinesEvents(false);
             }
+            base.Dispose(disposing);
         }
 
         private void ruleTableCtrl1_Load(object sender, EventArgs e)

@@ -140,8 +140,8 @@ namespace Microsoft.Xml.Designers
             Microsoft.VisualStudio.Win32Methods.SetParent(base.Handle, hwndParent);
             hwnd = Handle;
 
-            // Size comes from the differences, so x=10, cx=650 gives a width of 640.
-            Size = new System.Drawing.Size(cx - x, cy - y);
+            // cx and cy are the pane's width and height.
+            Size = new System.Drawing.Size(cx, cy);
 
             return VSConstants.S_OK;
         }
@@ -324,6 +324,8 @@ namespace Microsoft.Xml.Designers
         {
             if (disposing)
             {
+                // A closed pane takes no more rule changes.
+                Sync_Proxy.Instance.Unsubscribe(this);
             }
             base.Dispose(disposing);
         }
