@@ -51,7 +51,7 @@ namespace EventAbstractionAPI.Tests
             Assert.Equal("hi", first.producedAction.invokeActionExpression.arguements[0].lexicalValue);
             Assert.Equal("string", first.producedAction.invokeActionExpression.arguements[0].datatypeID);
             Assert.Equal("//RichTextBox", first.producedAction.invokeActionExpression.contextArguement[0].name);
-            Assert.Equal("Printed", first.postcondition.objectClassificationAtom.operationID);
+            Assert.Equal("Printed", first.postcondition.objectClassificationAtom.classID);
             Assert.Equal("a", first.postcondition.objectClassificationAtom.arguements[0].name);
 
             Assert.Equal("method2", second.Documentation.SourceCode.MethodInstance.Name);
@@ -60,7 +60,7 @@ namespace EventAbstractionAPI.Tests
             Assert.Equal("IsEnabled", second.producedAction.assignActionExpression.propertyID);
             Assert.Equal("bool", second.producedAction.assignActionExpression.arguements[0].datatypeID);
             Assert.Equal("//*[@Tag='PrintItem']", second.producedAction.assignActionExpression.contextArguement[0].name);
-            Assert.Equal("Disabled", second.postcondition.objectClassificationAtom.operationID);
+            Assert.Equal("Disabled", second.postcondition.objectClassificationAtom.classID);
         }
 
         [Fact]
@@ -178,10 +178,10 @@ namespace EventAbstractionAPI.Tests
             RuleFactory.Instance.addReactionRulePostCondition(1, "a;b;Person");
             Assert.Equal("a", rule.postcondition.objectClassificationAtom.arguements[0].name);
             Assert.Equal("b", rule.postcondition.objectClassificationAtom.arguements[1].name);
-            Assert.Equal("Person", rule.postcondition.objectClassificationAtom.operationID);
+            Assert.Equal("Person", rule.postcondition.objectClassificationAtom.classID);
 
             RuleFactory.Instance.addReactionRulePostCondition(1, "Animal");
-            Assert.Equal("Animal", rule.postcondition.objectClassificationAtom.operationID);
+            Assert.Equal("Animal", rule.postcondition.objectClassificationAtom.classID);
             Assert.Equal("a", rule.postcondition.objectClassificationAtom.arguements[0].name);
         }
     }

@@ -149,7 +149,7 @@ namespace EventAbstractionAPI.Tests
             Assert.Equal(new[] { "String", "" }, literals.Select(l => l.datatypeID));
 
             Cell(3, 7).Text = "Person";
-            Assert.Equal("Person", rule.postcondition.objectClassificationAtom.operationID);
+            Assert.Equal("Person", rule.postcondition.objectClassificationAtom.classID);
             Assert.Equal(10, _updates);
 
             // The host writes getXML() back; shown again, the row reads as it was edited.

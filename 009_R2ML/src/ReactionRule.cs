@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using R2ML;
 
 namespace R2ML
 {

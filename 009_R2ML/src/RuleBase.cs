@@ -4,20 +4,17 @@ using System.Xml.Schema;
 namespace R2ML
 {
 	#region ObjectClassificationAtom
-	/// <summary>
-	/// The classID attribute is read into operationID. The property name differs from the XML name.
-	/// </summary>
 	public class ObjectClassificationAtom {
 				
-		private string _operationID;
+		private string _classID;
 		[XmlAttribute("classID")]
-		public string operationID {
+		public string classID {
 		    get {
-		       return this._operationID;
+		       return this._classID;
 		    }
 		    
 		    set {
-		       this._operationID = value;
+		       this._classID = value;
 		    }
 		}
 		

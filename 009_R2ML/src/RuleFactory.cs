@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
-using R2ML;
 
 
 
@@ -324,7 +322,7 @@ namespace R2ML
                 rr.postcondition.objectClassificationAtom.arguements[i] = new ObjectVariable();
                 rr.postcondition.objectClassificationAtom.arguements[i].name = classIDarray[i];
             }
-            rr.postcondition.objectClassificationAtom.operationID = classIDarray[classIDarray.Length - 1];
+            rr.postcondition.objectClassificationAtom.classID = classIDarray[classIDarray.Length - 1];
         }
 
         /// <summary>
@@ -342,11 +340,11 @@ namespace R2ML
         public void LoadRules(string document)
         {
 			// Read as text, so every character reaches the parser as it is.
-			System.IO.TextReader stream = new System.IO.StringReader(document);
+			System.IO.TextReader reader = new System.IO.StringReader(document);
 			System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(R2ML.RuleBase));
 			// Replaces the whole rule base, so rule numbers issued earlier now point into the
 			// loaded list.
-			this._rulebase = (RuleBase)ser.Deserialize(stream);
+			this._rulebase = (RuleBase)ser.Deserialize(reader);
            // Set only after a successful load. A parse failure throws before this line, leaving
            // the old rule base and flag unchanged.
            _started = true;
@@ -373,16 +371,14 @@ namespace R2ML
 			// Serializes the singleton's rule base, which is this instance's own.
 			ser.Serialize(stream, RuleFactory.Instance.ruleBase, namespaces);
 
-			string serializedRules = "";
 			// Rewind before reading. Otherwise ReadToEnd starts at the end and returns an empty
 			// string.
 			stream.Position = 0;
 			// Disposing the reader also closes the memory stream.
-			using (System.IO.StreamReader stringReader = new System.IO.StreamReader(stream))
+			using (System.IO.StreamReader reader = new System.IO.StreamReader(stream))
 			{
-				serializedRules = stringReader.ReadToEnd();
+				return reader.ReadToEnd();
 			}
-			return serializedRules;
 		}
         
 
