@@ -9,8 +9,9 @@ using System.Diagnostics;
 namespace EventAbstractionAPI.RuleEngine
 {
     /// <summary>
-    /// Sequential workflow whose Value3 is filled by the runtime from the "Value3" parameter that
-    /// EventAlgebra passes to CreateWorkflow, so the property name must stay in step with that key.
+    /// Sequential workflow whose CapturedEvents is filled by the runtime from the "CapturedEvents"
+    /// parameter that EventAlgebra passes to CreateWorkflow, so the property name must stay in step
+    /// with that key.
     /// </summary>
     public sealed class BaseParserWorkflow : SequentialWorkflowActivity
     {
@@ -27,7 +28,7 @@ namespace EventAbstractionAPI.RuleEngine
 
         #region Private Attributes and Accessors
 
-        private List<ICapturedEvent> value3;
+        private List<ICapturedEvent> capturedEvents;
         private IEnumerator enumerator;
         /// <summary>
         /// -1 means the walk has not yet reached the first event.
@@ -39,14 +40,14 @@ namespace EventAbstractionAPI.RuleEngine
         /// Contains the list of CapturedEvents stored in a List implicitly casted to an IList
         /// Workflow variable
         /// </summary>
-        public List<ICapturedEvent> Value3
+        public List<ICapturedEvent> CapturedEvents
         {
-            get { return value3; }
-            set { value3 = value; }
+            get { return capturedEvents; }
+            set { capturedEvents = value; }
         }
 
         /// <summary>
-        /// An enumerator used to enumerate through the Value3 list
+        /// An enumerator used to enumerate through the CapturedEvents list
         /// </summary>
         public IEnumerator Enumerator
         {
@@ -87,12 +88,12 @@ namespace EventAbstractionAPI.RuleEngine
 		{
 			string retStr = "";
 			// An index at or past the end gives an empty string rather than throwing.
-			if (theIndex >= value3.Count)
+			if (theIndex >= capturedEvents.Count)
 				return string.Empty;
 
 			try
 			{
-				retStr = value3[theIndex].EventName + value3[theIndex].ComplexName;
+				retStr = capturedEvents[theIndex].EventName + capturedEvents[theIndex].ComplexName;
 			}
 			catch (Exception)
 			{
@@ -104,7 +105,7 @@ namespace EventAbstractionAPI.RuleEngine
 		{
 			// True while index + lookahead is still inside the list. For example, index 3 with
 			// lookahead 2 and Count 5 gives false.
-			return this.index + lookahead < value3.Count;
+			return this.index + lookahead < capturedEvents.Count;
 		}
 
 		/// <summary>
@@ -113,9 +114,8 @@ namespace EventAbstractionAPI.RuleEngine
 		/// <returns></returns>
 		public bool hasNext()
 		{
-			IEnumerator e = enumerator;
 			// MoveNext advances the shared enumerator, so every call consumes one event.
-			return e.MoveNext();
+			return enumerator.MoveNext();
 		}
 
 		/// <summary>
@@ -129,15 +129,15 @@ namespace EventAbstractionAPI.RuleEngine
 			// Stamped now, so the merged event's lifetime counts from its creation rather than
 			// from its parts.
 			tempEvent.EventTimeStamp = DateTime.Now;
-			List<ICapturedEvent> tempList = value3.GetRange(theIndex, range);
+			List<ICapturedEvent> tempList = capturedEvents.GetRange(theIndex, range);
 
 			for (int i = 0; i < tempList.Count; i++)
 			{
 				tempEvent.EventArgumentsList.AddRange(tempList[i].EventArgumentsList);
 			}
 
-			value3.RemoveRange(theIndex, range);
-			value3.Insert(theIndex, tempEvent);
+			capturedEvents.RemoveRange(theIndex, range);
+			capturedEvents.Insert(theIndex, tempEvent);
 		}
 
 		#endregion

@@ -23,7 +23,7 @@ namespace EventAbstractionAPI.RuleEngine
         /// Lifetime per event key, holding the longest TimeOfLife of any complex event whose first
         /// parameter is that key.
         /// </summary>
-        private Dictionary<string, TimeSpan> _EventTypeExpireTime = new Dictionary<string, TimeSpan>();
+        private Dictionary<string, TimeSpan> _eventTypeExpireTime = new Dictionary<string, TimeSpan>();
         private List<IComplexEvent> _complexEventList = new List<IComplexEvent>();
         private List<ICapturedEvent> _queue = new List<ICapturedEvent>();
         private List<ICapturedEvent> _newQueue = new List<ICapturedEvent>();
@@ -81,14 +81,14 @@ namespace EventAbstractionAPI.RuleEngine
                 "/RuleDefinitions/RuleDefinitions.RuleSets/RuleSet/RuleSet.Rules",
                 complexEvent.Rule);
 
-            if (_EventTypeExpireTime.ContainsKey(complexEvent.FirstParameter))
+            if (_eventTypeExpireTime.ContainsKey(complexEvent.FirstParameter))
             {
                 // Keeps the longer span. For example, 2 s and then 5 s for the same first
                 // parameter leaves 5 s.
-                if (_EventTypeExpireTime[complexEvent.FirstParameter].CompareTo(complexEvent.TimeOfLife) < 0)
-                    _EventTypeExpireTime[complexEvent.FirstParameter] = complexEvent.TimeOfLife;
+                if (_eventTypeExpireTime[complexEvent.FirstParameter].CompareTo(complexEvent.TimeOfLife) < 0)
+                    _eventTypeExpireTime[complexEvent.FirstParameter] = complexEvent.TimeOfLife;
             }
-            else _EventTypeExpireTime.Add(complexEvent.FirstParameter, complexEvent.TimeOfLife);
+            else _eventTypeExpireTime.Add(complexEvent.FirstParameter, complexEvent.TimeOfLife);
         }
 
         /// <summary>
@@ -137,8 +137,8 @@ namespace EventAbstractionAPI.RuleEngine
             catch (Exception) { }
             // Remove comes first because Dictionary.Add throws on an existing key. On the first
             // run, Remove just returns false.
-            _items.Remove("Value3");
-            _items.Add("Value3", _queue);
+            _items.Remove("CapturedEvents");
+            _items.Add("CapturedEvents", _queue);
             // Fresh readers are made each run, since a reader can be consumed only once.
             XmlTextReader XomlReader = XMLHelper.getDocumentReader(this._xomlFile);
             XomlReader.ResetState();
@@ -221,8 +221,8 @@ namespace EventAbstractionAPI.RuleEngine
         {
             // The key is EventName + ComplexName, matched against the FirstParameter keys from
             // Register. Unknown keys get 100 ms.
-            if (_EventTypeExpireTime.ContainsKey(capturedEvent.EventName + capturedEvent.ComplexName))
-                return _EventTypeExpireTime[capturedEvent.EventName + capturedEvent.ComplexName];
+            if (_eventTypeExpireTime.ContainsKey(capturedEvent.EventName + capturedEvent.ComplexName))
+                return _eventTypeExpireTime[capturedEvent.EventName + capturedEvent.ComplexName];
             else
                 return new TimeSpan(0,0,0,0,100);
         }

@@ -21,10 +21,10 @@ namespace EventAbstractionAPI.RuleEngine
 
             // The rule elements live in the workflow XAML namespace, so the path needs the wf
             // prefix to match anything.
-            XmlNamespaceManager mn = new XmlNamespaceManager(nav.NameTable);
-            mn.AddNamespace("wf", "http://schemas.microsoft.com/winfx/2006/xaml/workflow");
+            XmlNamespaceManager namespaceManager = new XmlNamespaceManager(nav.NameTable);
+            namespaceManager.AddNamespace("wf", "http://schemas.microsoft.com/winfx/2006/xaml/workflow");
             XPathExpression xpathExpression = nav.Compile(xpath);
-            xpathExpression.SetContext(mn);
+            xpathExpression.SetContext(namespaceManager);
 
             XPathNodeIterator nodeIterator = nav.Select(xpathExpression);
 

@@ -56,9 +56,9 @@ namespace WorkFlowTests
             _queue.Add(evt5);
             _queue.Add(evt6);
             _queue.Add(evt7);
-            // The key Value3 carries the whole event queue into the workflow, in the order the
-            // events were added.
-            _items.Add("Value3", _queue);
+            // The key CapturedEvents carries the whole event queue into the workflow, in the order
+            // the events were added.
+            _items.Add("CapturedEvents", _queue);
         }
 
         /// <summary>
