@@ -316,7 +316,6 @@ namespace EventAbstractionAPI.RuleTableCtrl
             string name = ((ComboBox)sender).Name;
 
             string[] controlLocation = name.Split('&');
-            string comboName = controlLocation[0];
             int RuleNumber = int.Parse(controlLocation[1]);
             int column = int.Parse(controlLocation[2]);
 
@@ -398,7 +397,6 @@ namespace EventAbstractionAPI.RuleTableCtrl
             string name = ((Control)sender).Name;
 
             string[] controlLocation = name.Split('&');
-            string comboName = controlLocation[0];
             int RuleNumber = int.Parse(controlLocation[1]);
             int column = int.Parse(controlLocation[2]);
 
@@ -415,7 +413,7 @@ namespace EventAbstractionAPI.RuleTableCtrl
                     if (_intellisense != null)
                         _intellisense.Close();
                     _intellisense = new Intellisense(RuleNumber, column);
-                    _intellisense.List_KeyPressed += new System.Windows.Forms.KeyPressEventHandler(Intellisense_PreviewKeyDown);
+                    _intellisense.List_KeyPressed += new System.Windows.Forms.KeyPressEventHandler(Intellisense_KeyPressed);
                     _intellisense.List_DoubleClicked += new EventHandler(Intellisense_DoubleClick);
                     // Every text change in the Event column opens a new completion window just
                     // below the box and moves focus into it. The typed text is also stored as the
@@ -427,9 +425,9 @@ namespace EventAbstractionAPI.RuleTableCtrl
                     _intellisense.Left = loc.X;
                     _intellisense.Top = loc.Y + ((Control)sender).Height;
 
-					List<String> add = new List<String>();
-					add.Add(((Control)sender).Text);
-					R2ML.RuleFactory.Instance.addReactionRuleTriggeringEvent(RuleNumber, add);
+					List<String> event_type = new List<String>();
+					event_type.Add(((Control)sender).Text);
+					R2ML.RuleFactory.Instance.addReactionRuleTriggeringEvent(RuleNumber, event_type);
 					ViewUpdateOccured();
 
 					_intellisense.Focus();
@@ -507,15 +505,14 @@ namespace EventAbstractionAPI.RuleTableCtrl
 		void Intellisense_DoubleClick(object sender, EventArgs e)
 		{
 			List<string> event_type = new List<string>();
-			string lbi = ((ListBox)sender).SelectedItem.ToString();
-			event_type.Add(lbi);
+			event_type.Add(((ListBox)sender).SelectedItem.ToString());
 			// The chosen list item replaces the rule's event type, and the window closes.
 			R2ML.RuleFactory.Instance.addReactionRuleTriggeringEvent(_intellisense.RuleNumber, event_type);
 			_intellisense.Close();
 			ViewUpdateOccured();
 		}
 
-		void Intellisense_PreviewKeyDown(object sender, KeyPressEventArgs e)
+		void Intellisense_KeyPressed(object sender, KeyPressEventArgs e)
 		{
 			if (_intellisense.Column == 2)
 			{
@@ -725,10 +722,10 @@ namespace EventAbstractionAPI.RuleTableCtrl
             switch (type)
             {
                 case UpdateErrorType.EmptyDocument:
-                    _errorLinkClick = (e,k)=>{ CreateNewDocument(); };
+                    _errorLinkClick = (linkSender, args)=>{ CreateNewDocument(); };
                     break;
                 case UpdateErrorType.InvalidR2ML:
-                    _errorLinkClick = (e,k)=>{ errorlabel.Text += "Stack Trace Goes here"; };
+                    _errorLinkClick = (linkSender, args)=>{ errorlabel.Text += "Stack Trace Goes here"; };
                     break;
                 case UpdateErrorType.Message:
                     throw new Exception("Method not implemented yet");
