@@ -184,9 +184,9 @@ namespace EventAbstractionAPI.ApplicationObjectModel
 
         private void ExecuteMethod(List<object> resultsOfQuery, string call, params object[] args)
         {
-            foreach (object thingy in resultsOfQuery)
+            foreach (object resultOfQuery in resultsOfQuery)
             {
-                object item = ((myTreeNodeClass)thingy).value;
+                object item = ((myTreeNodeClass)resultOfQuery).value;
 
 
 
@@ -210,9 +210,9 @@ namespace EventAbstractionAPI.ApplicationObjectModel
 
         private void ExecuteProperty(List<object> resultsOfQuery, string call, params object[] args)
         {
-            foreach (object thingy in resultsOfQuery)
+            foreach (object resultOfQuery in resultsOfQuery)
             {
-                object item = ((myTreeNodeClass)thingy).value;
+                object item = ((myTreeNodeClass)resultOfQuery).value;
 
                 if (item.GetType().IsSubclassOf(typeof(FrameworkElement)))
                 {

@@ -78,17 +78,9 @@ namespace EventAbstractionAPI.ApplicationObjectModel
         internal XPathNodeIterator XPathQuery(string query)
         {
             XPathNavigator navigator = Globals.Instance.ApplicationNode.CreateNavigator();
-            try
-            {
-                // A malformed query throws from Compile and reaches the caller unchanged.
-                XPathExpression xpath = navigator.Compile(query);
-                XPathNodeIterator result = navigator.Select(xpath);
-                return result;
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // A malformed query throws from Compile and reaches the caller unchanged.
+            XPathExpression xpath = navigator.Compile(query);
+            return navigator.Select(xpath);
         }
 
         private myTreeNodeClass getNode(string query)

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.XPath;
-using System.Xml.Schema;
-using Pair = System.Collections.Generic.
-    KeyValuePair<string, System.Collections.Generic.IEnumerator<object[]>>;
-using System.Collections;
 
 
 namespace EventAbstractionAPI.ApplicationObjectModel
@@ -15,9 +11,9 @@ namespace EventAbstractionAPI.ApplicationObjectModel
         private myTreeNodeClass _previousNode;
         private myTreeNodeClass _currentNode;
 
-        public XPathNav(myTreeNodeClass tnc)
+        public XPathNav(myTreeNodeClass node)
         {
-            this._currentNode = tnc;
+            this._currentNode = node;
         }
 
         public override string BaseURI
@@ -27,8 +23,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
 
         public override XPathNavigator Clone()
         {
-            XPathNavigator ref_clone = (XPathNavigator)this.MemberwiseClone();
-            return ref_clone;
+            return (XPathNavigator)this.MemberwiseClone();
         }
 
         public override bool IsEmptyElement
@@ -45,8 +40,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
         public override bool IsSamePosition(XPathNavigator other)
         {
             XPathNav otherNav = other as XPathNav;
-            bool thisIsSame = otherNav != null && this._currentNode == otherNav._currentNode;
-            return thisIsSame;
+            return otherNav != null && this._currentNode == otherNav._currentNode;
         }
 
         public override string LocalName

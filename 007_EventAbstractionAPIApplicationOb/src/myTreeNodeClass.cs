@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace EventAbstractionAPI.ApplicationObjectModel
 {
     using System;
@@ -54,8 +50,7 @@ namespace EventAbstractionAPI.ApplicationObjectModel
 
         public XPathNavigator CreateNavigator()
         {
-            XPathNavigator nav = new XPathNav(this);
-            return nav;
+            return new XPathNav(this);
         }
 
         public XPathNodeType NodeType
