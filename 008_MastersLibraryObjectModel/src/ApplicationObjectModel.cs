@@ -61,11 +61,11 @@ namespace MastersLibrary_ObjectModel
         public void addViewChild(string TierName, string Childname, object instance, object parent = null)
         {
             SpecifyTree.Instance.addTierChild(TierName, Childname, instance, parent);
-            System.Windows.Controls.UIElementCollection uie = null;
+            System.Windows.Controls.UIElementCollection children = null;
             bool isParentPanel;
             try
             {
-                uie = ((System.Windows.Controls.Panel)((System.Windows.Controls.ContentControl)instance).Content).Children;
+                children = ((System.Windows.Controls.Panel)((System.Windows.Controls.ContentControl)instance).Content).Children;
                 isParentPanel = true;
             }
             catch (Exception)
@@ -75,7 +75,7 @@ namespace MastersLibrary_ObjectModel
             }
             if (isParentPanel)
             {
-                foreach (System.Windows.FrameworkElement element in uie)
+                foreach (System.Windows.FrameworkElement element in children)
                 {
                     // Under this control's own node, not every node of the same name.
                     this.addViewChild(Childname, element.Name, element, instance);
@@ -90,17 +90,16 @@ namespace MastersLibrary_ObjectModel
         private List<string> getQueryResultSet(string query)
         {
             List<string> returnList = new List<string>();
-            string queryDigit = query.Split(':')[0];
-            string queryString = query.Length > queryDigit.Length ? query.Substring(queryDigit.Length + 1) : string.Empty;
-            ApplicationObjectModel.QueryType myquerytype = (QueryType)Enum.Parse(typeof(ApplicationObjectModel.QueryType), queryDigit, true);
-            switch (myquerytype)
+            string queryNotation = query.Split(':')[0];
+            string queryString = query.Length > queryNotation.Length ? query.Substring(queryNotation.Length + 1) : string.Empty;
+            switch ((QueryType)Enum.Parse(typeof(QueryType), queryNotation, true))
             {
                 case QueryType.XPath:
-                    XPathNodeIterator xp = SpecifyTree.Instance.XPathQuery(queryString);
+                    XPathNodeIterator resultOfXPathQuery = SpecifyTree.Instance.XPathQuery(queryString);
                     // Current is read after each MoveNext, so only the selected nodes are added.
-                    while (xp.MoveNext())
+                    while (resultOfXPathQuery.MoveNext())
                     {
-                        returnList.Add(xp.Current.Name.ToString());
+                        returnList.Add(resultOfXPathQuery.Current.Name.ToString());
                     }
                     break;
                 default:

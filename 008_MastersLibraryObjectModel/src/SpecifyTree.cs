@@ -67,9 +67,9 @@ namespace MastersLibrary_ObjectModel
             }
             else
             {
-                foreach (myTreeNodeClass mtnc in currentNode.Children)
+                foreach (myTreeNodeClass node in currentNode.Children)
                 {
-                    findParentThenAddChild(mtnc, TierName, Childname, instance, parent);
+                    findParentThenAddChild(node, TierName, Childname, instance, parent);
                 }
             }
         }
@@ -81,17 +81,9 @@ namespace MastersLibrary_ObjectModel
         /// <returns>XPathIterator which can later be used by a Restriction see RestrictionLibrary for more detail</returns>
         internal XPathNodeIterator XPathQuery(string query)
         {
-            XPathNavigator xpn = Globals.Instance.ApplicationNode.CreateNavigator();
-                try
-                {
-                    XPathExpression xe = xpn.Compile(query);
-                    XPathNodeIterator xpni = xpn.Select(xe);
-                    return xpni;
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+            XPathNavigator navigator = Globals.Instance.ApplicationNode.CreateNavigator();
+            XPathExpression xpath = navigator.Compile(query);
+            return navigator.Select(xpath);
         }
 
         private myTreeNodeClass getNode(string query)

@@ -14,9 +14,9 @@ namespace MastersLibrary_ObjectModel
         private myTreeNodeClass _previousNode;
         private myTreeNodeClass _currentNode;
 
-        public XPathNav(myTreeNodeClass tnc)
+        public XPathNav(myTreeNodeClass node)
         {
-            this._currentNode = tnc;
+            this._currentNode = node;
         }
 
         public override string BaseURI
@@ -33,8 +33,7 @@ namespace MastersLibrary_ObjectModel
         /// </summary>
         public override XPathNavigator Clone()
         {
-            XPathNavigator xpn = (XPathNavigator)this.MemberwiseClone();
-            return xpn;
+            return (XPathNavigator)this.MemberwiseClone();
         }
 
         public override bool IsEmptyElement
@@ -51,8 +50,7 @@ namespace MastersLibrary_ObjectModel
         public override bool IsSamePosition(XPathNavigator other)
         {
             XPathNav otherNav = other as XPathNav;
-            bool dane = otherNav != null && _currentNode == otherNav._currentNode;
-            return dane;
+            return otherNav != null && _currentNode == otherNav._currentNode;
         }
 
         public override string LocalName

@@ -75,8 +75,7 @@ namespace MastersLibrary_ObjectModel
 
         public XPathNavigator CreateNavigator()
         {
-            XPathNavigator xpn = new XPathNav(this);
-            return xpn;
+            return new XPathNav(this);
             
         }
 
