@@ -19,15 +19,14 @@ namespace CodeGenerator
         internal string GenerateCode()
         {
             GetActionCodeFromR2ML();
-            string currentAssemblyNamespace = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
-            INVelocityEngine _AssemblyEngine = NVelocityEngineFactory.CreateNVelocityAssemblyEngine(currentAssemblyNamespace, true);
+            string assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
+            INVelocityEngine engine = NVelocityEngineFactory.CreateNVelocityAssemblyEngine(assemblyName, true);
 
-            IDictionary ht = new Hashtable();
-            ht.Add("namespace", "mynamespace");
-            ht.Add("Actions", _actionList);
-            ht.Add("ActionCode", _actionCodeList);
-            string ss = _AssemblyEngine.Process(ht, "Resources.Actions.vm");
-            return ss;
+            IDictionary context = new Hashtable();
+            context.Add("namespace", "mynamespace");
+            context.Add("Actions", _actionList);
+            context.Add("ActionCode", _actionCodeList);
+            return engine.Process(context, "Resources.Actions.vm");
         }
 
         private void GetActionCodeFromR2ML()

@@ -75,11 +75,11 @@ namespace CodeGenerator
 
                     }
 
-                    EventLoopBuilder eb = new EventLoopBuilder();
-                    UIEventInjection ui = new UIEventInjection();
+                    EventLoopBuilder eventLoopBuilder = new EventLoopBuilder();
+                    UIEventInjection injection = new UIEventInjection();
                     // The generated code replaces the whole file, so any hand edits in
                     // Event_Loop.cs and Actions.cs are lost on each build.
-                    ui.OverwriteFileContents(eb.GenerateCode(), doc);
+                    injection.OverwriteFileContents(eventLoopBuilder.GenerateCode(), doc);
 
                     doc = project.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Document;
                     // Opened as text first when it is not open in the editor, as Event_Loop.cs is.
@@ -89,8 +89,8 @@ namespace CodeGenerator
                         doc = project.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Document;
                     }
 
-                    ActionsBuilder ab = new ActionsBuilder();
-                    ui.OverwriteFileContents(ab.GenerateCode(), doc);
+                    ActionsBuilder actionsBuilder = new ActionsBuilder();
+                    injection.OverwriteFileContents(actionsBuilder.GenerateCode(), doc);
 
                     foreach (ProjectItem itemInProject in project.ProjectItems)
                     {
@@ -100,14 +100,14 @@ namespace CodeGenerator
                         // walked recursively.
                         if (arrFileName.Length == 1 || itemInProject.ProjectItems.Count > 0)
                         {
-                            ui.GetAFile(itemInProject);
+                            injection.GetAFile(itemInProject);
 
                         }
                         else
                         {
                             if (arrFileName[arrFileName.Length - 1] == "cs")
                             {
-                                ui.InspectFile(itemInProject);
+                                injection.InspectFile(itemInProject);
 
                             }
                         }

@@ -21,18 +21,17 @@ namespace CodeGenerator
         internal string GenerateCode()
         {
             GetEventsFromR2ML();
-            string currentAssemblyNamespace = Assembly.GetExecutingAssembly().GetName().Name;
+            string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
             // Templates are read as embedded resources of this assembly, so the resource path is
             // relative to its name.
-            INVelocityEngine _AssemblyEngine = NVelocityEngineFactory.CreateNVelocityAssemblyEngine(currentAssemblyNamespace, true);
+            INVelocityEngine engine = NVelocityEngineFactory.CreateNVelocityAssemblyEngine(assemblyName, true);
 
-            IDictionary ht = new Hashtable();
-            ht.Add("namespace", "mynamespace");
-            ht.Add("events", _eventlist);
-            ht.Add("rulelist", _ruleeventlist);
-            ht.Add("actionlist", _actionlist);
-            string ss = _AssemblyEngine.Process(ht, "Resources.CodeLoop.vm");
-            return ss;
+            IDictionary context = new Hashtable();
+            context.Add("namespace", "mynamespace");
+            context.Add("events", _eventlist);
+            context.Add("rulelist", _ruleeventlist);
+            context.Add("actionlist", _actionlist);
+            return engine.Process(context, "Resources.CodeLoop.vm");
         }
 
         private void GetEventsFromR2ML()

@@ -79,26 +79,19 @@ namespace CodeGenerator
                     {
                         if (e.Kind == vsCMElement.vsCMElementClass)
                         {
-                            if (this.InspectClass((CodeClass2)e))
-                            {
-                                foreach (CodeElement ee in this._codeElements)
-                                {
-                                }
-                            }
+                            this.InspectClass((CodeClass2)e);
                         }
                     }
                 }
                 else if (this._codeElements.Item(i).Kind == vsCMElement.vsCMElementClass)
                 {
-                    if (this.InspectClass((CodeClass2)this._codeElements.Item(i)))
-                    {
-                    }
+                    this.InspectClass((CodeClass2)this._codeElements.Item(i));
                 }
             }
 
             if (this._codeElements.Count > 0)
             {
-                CodeElement element = this._codeElements.Item(this._codeElements.Count);
+                this._codeElements.Item(this._codeElements.Count);
             }
         }
 
@@ -125,10 +118,10 @@ namespace CodeGenerator
                         _document.Activate();
                         TextSelection sel = (TextSelection)_document.Selection;
 
-                        int topLN = sel.TopPoint.LineCharOffset;
-                        int topID = sel.TopPoint.Line;
-                        int botLN = sel.BottomPoint.LineCharOffset; ;
-                        int botID = sel.BottomPoint.Line;
+                        int topOffset = sel.TopPoint.LineCharOffset;
+                        int topLine = sel.TopPoint.Line;
+                        int bottomOffset = sel.BottomPoint.LineCharOffset;
+                        int bottomLine = sel.BottomPoint.Line;
 
                         // Selects from two lines below the constructor's start line to the start
                         // of its end line, which assumes the body opens on the next line.
@@ -143,8 +136,8 @@ namespace CodeGenerator
                         }
 
                         // Restores the selection saved before the edit.
-                        sel.MoveToLineAndOffset(topID, topLN, false);
-                        sel.MoveToLineAndOffset(botID, botLN, true);
+                        sel.MoveToLineAndOffset(topLine, topOffset, false);
+                        sel.MoveToLineAndOffset(bottomLine, bottomOffset, true);
                         return true;
                     }
                 }
@@ -161,13 +154,9 @@ namespace CodeGenerator
             string[] lines = text.Text.Split(new char[] { ';' });
             bool found = false;
 
-            string temp = "";
-
             foreach (string s in lines)
             {
-                temp = s;
-                temp = temp.Replace(" ", "");
-                if (temp.Contains(declaration))
+                if (s.Replace(" ", "").Contains(declaration))
                 {
                     found = true;
                     break;

@@ -38,8 +38,7 @@ namespace EventAbstractionAPI.CodeGenerator
 
 
 
-            string result = engine.Process(context, "Resources.Actions.vm");
-            return result;
+            return engine.Process(context, "Resources.Actions.vm");
 
         }
         #endregion

@@ -39,7 +39,7 @@ namespace EventAbstractionAPI.CodeGenerator
                     {
                         ((TextDocument)projItem.Document.Object("")).Selection.SelectAll();
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         // Selecting text needs an open document; when it is not open in code view
                         // the build is stopped with this message.
@@ -79,7 +79,7 @@ namespace EventAbstractionAPI.CodeGenerator
                             loop_doc = proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Event_Loop.cs").Document;
                         }
                     }
-                    catch (ArgumentException a)
+                    catch (ArgumentException)
                     {
                         // Creates the file from the C# class template, then opens it so a Document
                         // exists to write into.
@@ -91,12 +91,12 @@ namespace EventAbstractionAPI.CodeGenerator
                     }
 
 
-                    EventLoopBuilder e_b = new EventLoopBuilder();
+                    EventLoopBuilder eventLoopBuilder = new EventLoopBuilder();
 
 
-                    UIEventInjection e_i = new UIEventInjection();
+                    UIEventInjection injection = new UIEventInjection();
                     // The event-loop file is fully regenerated from the rules on every build.
-                    e_i.OverwriteFileContents(e_b.GenerateCode(), loop_doc);
+                    injection.OverwriteFileContents(eventLoopBuilder.GenerateCode(), loop_doc);
 
 
                     EnvDTE.Document act_doc = null;
@@ -110,7 +110,7 @@ namespace EventAbstractionAPI.CodeGenerator
                             act_doc = proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Document;
                         }
                     }
-                    catch (ArgumentException b)
+                    catch (ArgumentException)
                     {
                         proj.ProjectItems.Item("Event_Handling").ProjectItems.AddFromTemplate(classTemplate, "Actions.cs");
                         proj.ProjectItems.Item("Event_Handling").ProjectItems.Item("Actions.cs").Open(EnvDTE.Constants.vsViewKindCode);
@@ -119,8 +119,8 @@ namespace EventAbstractionAPI.CodeGenerator
                     }
 
 
-                    ActionsBuilder a_b = new ActionsBuilder();
-                    e_i.OverwriteFileContents(a_b.GenerateCode(), act_doc);
+                    ActionsBuilder actionsBuilder = new ActionsBuilder();
+                    injection.OverwriteFileContents(actionsBuilder.GenerateCode(), act_doc);
 
                     #endregion
 
@@ -134,14 +134,14 @@ namespace EventAbstractionAPI.CodeGenerator
                         string[] result = projitem.Name.Split('.');
                         if ((result.Length == 1 || projitem.ProjectItems.Count > 0))
                         {
-                            e_i.GetAFile(projitem);
+                            injection.GetAFile(projitem);
 
                         }
                         else
                         {
                             if (result[result.Length - 1] == "cs")
                             {
-                                e_i.InspectFile(projitem);
+                                injection.InspectFile(projitem);
                             }
                         }
                     }

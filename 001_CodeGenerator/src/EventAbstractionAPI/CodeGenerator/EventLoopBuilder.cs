@@ -37,8 +37,7 @@ namespace EventAbstractionAPI.CodeGenerator
             context.Add("rulelist", _ruleeventlist);
             context.Add("actionlist", _actionlist);
 
-            string result = engine.Process(context, "Resources.CodeLoop.vm");
-            return result;
+            return engine.Process(context, "Resources.CodeLoop.vm");
         }
         #endregion
 

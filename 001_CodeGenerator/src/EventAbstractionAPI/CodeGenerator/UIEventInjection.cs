@@ -80,11 +80,11 @@ namespace EventAbstractionAPI.CodeGenerator
             {
                 if (_codeElements.Item(i).Kind == vsCMElement.vsCMElementNamespace)
                 {
-                    foreach (CodeElement cie in _codeElements.Item(i).Children)
+                    foreach (CodeElement child in _codeElements.Item(i).Children)
                     {
-                        if (cie.Kind == vsCMElement.vsCMElementClass)
+                        if (child.Kind == vsCMElement.vsCMElementClass)
                         {
-                            InspectClass((CodeClass2)cie);
+                            InspectClass((CodeClass2)child);
                         }
                     }
                 }
@@ -106,7 +106,7 @@ namespace EventAbstractionAPI.CodeGenerator
         /// </summary>
         private bool InspectClass(CodeClass2 element)
         {
-            CodeFunction2 c;
+            CodeFunction2 constructor;
             // Bases.Item(1) is the first base only; a Window class listed with another base first
             // is skipped.
             if (element.Bases.Item(1).Name == "Window")
@@ -116,7 +116,7 @@ namespace EventAbstractionAPI.CodeGenerator
                     // name.
                     if (ce.Name == element.Name && ce.Kind == vsCMElement.vsCMElementFunction)
                     {
-                        c = (CodeFunction2)ce;
+                        constructor = (CodeFunction2)ce;
                         // The document must be active before its Selection can be moved and
                         // edited.
                         _document.Activate();
@@ -130,8 +130,8 @@ namespace EventAbstractionAPI.CodeGenerator
                         // Starts two lines below the constructor's start line, assuming the
                         // signature and opening brace take those lines, and selects up to its last
                         // line.
-                        selection.MoveToLineAndOffset((c).StartPoint.Line + 2, 1, false);
-                        selection.MoveToLineAndOffset((c).EndPoint.Line, 1, true);
+                        selection.MoveToLineAndOffset(constructor.StartPoint.Line + 2, 1, false);
+                        selection.MoveToLineAndOffset(constructor.EndPoint.Line, 1, true);
                         // The check is against the text "newEventLoop" with spaces removed, so
                         // "new EventLoop" in any spacing counts as already present.
                         if (!FindDeclaration(selection, "newEventLoop"))
@@ -155,12 +155,9 @@ namespace EventAbstractionAPI.CodeGenerator
         {
             string[] sentence = text.Text.Split(';');
             bool foundMatch = false;
-            string sent = "";
             foreach (string s in sentence)
             {
-                sent = s;
-                sent = sent.Replace(" ", "");
-                if (sent.Contains(declaration))
+                if (s.Replace(" ", "").Contains(declaration))
                 {
                     foundMatch = true;
                     break;
