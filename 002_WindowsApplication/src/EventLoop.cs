@@ -33,7 +33,6 @@ namespace WindowsApplication
         public EventLoop()
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            string[] test = executingAssembly.GetManifestResourceNames();
             // The name is the default namespace plus file name; if it is absent, the stream is
             // null and the reader constructor throws.
             System.IO.Stream stream = executingAssembly.GetManifestResourceStream("WindowsApplication.ReactionRules.r2ml");
@@ -70,17 +69,11 @@ namespace WindowsApplication
                     icEvent.EventArgumentsList.Add(evt);
                     try
                     {
-                        // Falls back to the plain routed cast, and rethrows if that fails too.
+                        // Falls back to the plain routed cast, whose failure reaches the caller.
                         icEvent.EventName = ((System.Windows.Input.InputEventArgs)evt).RoutedEvent.Name;
                     } catch (System.Exception)
                     {
-                        try
-                        {
-                            icEvent.EventName = ((RoutedEventArgs)evt).RoutedEvent.Name;
-                        } catch (System.Exception)
-                        {
-                            throw;
-                        }
+                        icEvent.EventName = ((RoutedEventArgs)evt).RoutedEvent.Name;
                     }
                     icEvent.Sender = ((RoutedEventArgs)evt).Source;
                     this._eventBuffer.Receive(icEvent);
