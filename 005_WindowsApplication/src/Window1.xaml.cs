@@ -79,7 +79,6 @@ namespace WindowsApplication
         public EventLoop()
         {
             Assembly assem = Assembly.GetExecutingAssembly();
-            string[] ime = assem.GetManifestResourceNames();
             // The resource name is the default namespace plus the file name; if it does not match,
             // stream is null and the StreamReader constructor throws.
             Stream stream = assem.GetManifestResourceStream("WindowsApplication.ReactionRules.r2ml");
@@ -111,11 +110,11 @@ namespace WindowsApplication
             // below, which would otherwise fail.
             if (evt.GetType().Name != "QueryCursorEventArgs" && evt.GetType().FullName != "System.Windows.Input.KeyboardFocusChangedEventHandler" &&
                   evt.GetType().Name != "FindToolTipEventArgs" && evt.GetType().Name != "KeyboardFocusChangedEventArgs" &&
-                ((RoutedEventArgs)(object)evt).RoutedEvent.Name != "PreviewGotKeyboardFocus")
+                ((RoutedEventArgs)evt).RoutedEvent.Name != "PreviewGotKeyboardFocus")
             {
                 // Mouse moves are dropped so they do not flood the buffer and interrupt click
                 // sequences.
-                if (((RoutedEventArgs)(object)evt).RoutedEvent.Name != "PreviewMouseMove" && ((RoutedEventArgs)(object)evt).RoutedEvent.Name != "MouseMove")
+                if (((RoutedEventArgs)evt).RoutedEvent.Name != "PreviewMouseMove" && ((RoutedEventArgs)evt).RoutedEvent.Name != "MouseMove")
                 {
                     CapturedEvent oneEvent = new CapturedEvent();
                     oneEvent.EventArgumentsList.Add(evt);
@@ -124,19 +123,11 @@ namespace WindowsApplication
                     {
                         // Tried as InputEventArgs first; a plain Button.Click is only a
                         // RoutedEventArgs and falls through to the second cast.
-                        oneEvent.EventName = ((InputEventArgs)(object)evt).RoutedEvent.Name;
+                        oneEvent.EventName = ((InputEventArgs)evt).RoutedEvent.Name;
                     }
                     catch (Exception)
                     {
-                        try
-                        {
-                            oneEvent.EventName = ((RoutedEventArgs)(object)evt).RoutedEvent.Name;
-                       }
-                        catch (Exception)
-                        {
-                            throw;
-                        }
-                        
+                        oneEvent.EventName = ((RoutedEventArgs)evt).RoutedEvent.Name;
                     }
 
                     oneEvent.Sender = sender;
@@ -177,7 +168,7 @@ namespace WindowsApplication
                             try
                             {
                                 FrameworkElement element =
-                                    (FrameworkElement)((RoutedEventArgs)(object)evt.
+                                    (FrameworkElement)((RoutedEventArgs)evt.
                                     EventArgumentsList[0]).OriginalSource;
                                 // The name is read through the element's Dispatcher because this
                                 // callback may run off the UI thread; on any failure elementName
