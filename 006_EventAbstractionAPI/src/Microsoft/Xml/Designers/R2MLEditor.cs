@@ -142,7 +142,7 @@ namespace Microsoft.Xml.Designers {
       
       int IVsWindowPane.TranslateAccelerator(MSG[] lpmsg) {
           // S_FALSE reports the key message as not handled, so the shell keeps processing it.
-          return (int)Microsoft.VisualStudio.VSConstants.S_FALSE;
+          return VSConstants.S_FALSE;
       }
 
 
@@ -308,11 +308,7 @@ namespace Microsoft.Xml.Designers {
               buffer.GetLineText(0, 0, lines - 1, lineLength, out text);
 
               // Generate the Rule Table
-              try {
-                  this.ruleTableCtrl1.updateUI(text);
-              } catch (XmlException) {
-                  throw;
-              }
+              this.ruleTableCtrl1.updateUI(text);
 
           }
       }
