@@ -55,9 +55,7 @@ namespace Company.Spike3
                          Encoding.UTF8.GetBytes(reader.ReadToEnd()));
             }
             XmlSerializer xs = new XmlSerializer(typeof(rulelist));
-            rulelist serializedobj = (rulelist)xs.Deserialize(memstream);
-
-            return serializedobj; 
+            return (rulelist)xs.Deserialize(memstream);
         }
 
         private static void setRuleObject(rulelist rules)

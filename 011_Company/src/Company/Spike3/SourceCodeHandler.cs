@@ -35,8 +35,8 @@ namespace Company.Spike3 {
             try {
                 // Always works on the first active project and its Form1.cs file, and looks only
                 // for class Form1.
-                DTE2 _applicationObject = (DTE2)Package.GetGlobalService(typeof(DTE));
-                Array projects = (Array)_applicationObject.ActiveSolutionProjects;
+                DTE2 applicationObject = (DTE2)Package.GetGlobalService(typeof(DTE));
+                Array projects = (Array)applicationObject.ActiveSolutionProjects;
                 Project project = (Project)projects.GetValue(0);
                 VSProject2 vsProject = (VSProject2)project.Object;
                 ProjectItem file = vsProject.Project.ProjectItems.Item("Form1.cs");
@@ -66,8 +66,8 @@ namespace Company.Spike3 {
 
         public void RemoveAttribute(int id, string method) {
             try {
-                DTE2 _applicationObject = (DTE2)Package.GetGlobalService(typeof(DTE));
-                Array projects = (Array)_applicationObject.ActiveSolutionProjects;
+                DTE2 applicationObject = (DTE2)Package.GetGlobalService(typeof(DTE));
+                Array projects = (Array)applicationObject.ActiveSolutionProjects;
                 Project project = (Project)projects.GetValue(0);
                 VSProject2 vsProject = (VSProject2)project.Object;
                 ProjectItem file = vsProject.Project.ProjectItems.Item("Form1.cs");

@@ -47,8 +47,8 @@ namespace Microsoft.Xml.Designers
         {
             // Reading Instance forces the singletons to be built now, so SourceCodeHandler
             // subscribes to the sync proxy before any rule can be created or deleted.
-            Company.Spike3.SourceCodeHandler Initialize = Company.Spike3.SourceCodeHandler.Instance;
-            Company.Spike3.Cml_Updater update = Company.Spike3.Cml_Updater.Instance;
+            Company.Spike3.SourceCodeHandler sourceCodeHandler = Company.Spike3.SourceCodeHandler.Instance;
+            Company.Spike3.Cml_Updater cmlUpdater = Company.Spike3.Cml_Updater.Instance;
 
             // Fields must be set before InitializeComponent, since later handlers read buffer and
             // fileName.

@@ -276,11 +276,11 @@ namespace Microsoft.Xml.Designers
                 //try to get the path name from the buffer
                 try
                 {
-                    IVsUserData st = buffer as IVsUserData;
-                    if (st != null)
+                    IVsUserData userData = buffer as IVsUserData;
+                    if (userData != null)
                     {
-                        Guid g = typeof(IVsUserData).GUID;
-                        st.GetData(ref g, out object varFileName);
+                        Guid documentUrl = typeof(IVsUserData).GUID;
+                        userData.GetData(ref documentUrl, out object varFileName);
 
                         if (varFileName != null)
                             path = varFileName.ToString();
