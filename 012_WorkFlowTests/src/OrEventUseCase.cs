@@ -15,17 +15,17 @@ namespace WorkFlowTests
 		/// </summary>
 		private List<ICapturedEvent> _receivedResults = new List<ICapturedEvent>();
 		private bool _eventFired = false; //bool to track if an event was eventually fired.
-		private bool _ResultsCorrect = true; //bool to track if the results are as expected.
-		private IEventAlgebra _eventalgebra = new EventAbstractionAPI.RuleEngine.EventAlgebra();
+		private bool _resultsCorrect = true; //bool to track if the results are as expected.
+		private IEventAlgebra _eventAlgebra = new EventAbstractionAPI.RuleEngine.EventAlgebra();
         public OrEventUseCase()
 		{
 
 			//We get notified on every Or Event raise. This sets the received results.
-			_eventalgebra.RaiseEvent += new Fire(_eventalgebra_RaiseEvent);  
+			_eventAlgebra.RaiseEvent += new Fire(EventAlgebra_RaiseEvent);  
             
 
         }
-        private void _eventalgebra_RaiseEvent(List<ICapturedEvent> expiredEvents)
+        private void EventAlgebra_RaiseEvent(List<ICapturedEvent> expiredEvents)
         {
             Console.WriteLine("The Output:");
             foreach(ICapturedEvent evt in expiredEvents)
@@ -47,7 +47,7 @@ namespace WorkFlowTests
         {
             // The Or rule lives 100 ms, the same as the sleep before evt6, so evt6 arrives after
             // the rule's window and is expected to come through as a plain event.
-            _eventalgebra.Register(new OrEvent(new TimeSpan(0,0,0,0,100), "ComplexEvent1", "eventType2", "eventType3"));
+            _eventAlgebra.Register(new OrEvent(new TimeSpan(0,0,0,0,100), "ComplexEvent1", "eventType2", "eventType3"));
 
             ICapturedEvent evt1 = new CapturedEvent();
             evt1.EventName = "eventType1";
@@ -63,13 +63,13 @@ namespace WorkFlowTests
             evt6.EventName = "eventType6";
 
           
-            _eventalgebra.Receive(evt1);
-            _eventalgebra.Receive(evt2);
-            _eventalgebra.Receive(evt3);
-            _eventalgebra.Receive(evt4);
-            _eventalgebra.Receive(evt5);
+            _eventAlgebra.Receive(evt1);
+            _eventAlgebra.Receive(evt2);
+            _eventAlgebra.Receive(evt3);
+            _eventAlgebra.Receive(evt4);
+            _eventAlgebra.Receive(evt5);
             System.Threading.Thread.Sleep(100);
-            _eventalgebra.Receive(evt6);
+            _eventAlgebra.Receive(evt6);
           
 
             //Results we expect to get in order.
@@ -106,14 +106,14 @@ namespace WorkFlowTests
                 //Assert that the results are correct.
                 if(!(_expectedResults[i] == _receivedResults[i].ComplexName || _expectedResults[i] == _receivedResults[i].EventName))
                 {
-                    _ResultsCorrect = false;
+                    _resultsCorrect = false;
                     break;
                 }
             }
 
             // This message reads items 0 to 2, so it needs at least three received results; the
             // count assert above already guarantees six.
-            Assert.True(_ResultsCorrect, "The results arent as expected. Event Expirery could cause this, check the life times for your event types. We receieved the following " + _receivedResults.Count + " items:" + 
+            Assert.True(_resultsCorrect, "The results arent as expected. Event Expirery could cause this, check the life times for your event types. We receieved the following " + _receivedResults.Count + " items:" + 
                 _receivedResults[0].EventName + _receivedResults[0].ComplexName + ","
                 + _receivedResults[1].EventName + _receivedResults[1].ComplexName + ","
                 + _receivedResults[2].EventName + _receivedResults[2].ComplexName);

@@ -13,7 +13,7 @@ namespace WorkFlowTests
 		private List<string> _expectedResults = new List<string>();
 		private List<ICapturedEvent> _receivedResults = new List<ICapturedEvent>();
 		private bool _eventFired = false; //bool to track if an event was eventually fired.
-		private bool _ResultsCorrect = true; //bool to track if the results are as expected.
+		private bool _resultsCorrect = true; //bool to track if the results are as expected.
 		private IEventAlgebra _eventAlgebra = new EventAbstractionAPI.RuleEngine.EventAlgebra();
         public SeqEventUseCase()
         {
@@ -108,14 +108,14 @@ namespace WorkFlowTests
                 //Assert that the results are correct.
                 if(!(_expectedResults[i] == _receivedResults[i].ComplexName || _expectedResults[i] == _receivedResults[i].EventName))
                 {
-                    _ResultsCorrect = false;
+                    _resultsCorrect = false;
                     break;
                 }
             }
 
             // The message reads items 0 to 2, so it relies on the count assert above having
             // already confirmed four results.
-            Assert.True(_ResultsCorrect, "The results arent as expected. Event Expirery could cause this, check the life times for your event types. We receieved the following " + _receivedResults.Count + " items:" + 
+            Assert.True(_resultsCorrect, "The results arent as expected. Event Expirery could cause this, check the life times for your event types. We receieved the following " + _receivedResults.Count + " items:" + 
                 _receivedResults[0].EventName + _receivedResults[0].ComplexName + ","
                 + _receivedResults[1].EventName + _receivedResults[1].ComplexName + ","
                 + _receivedResults[2].EventName + _receivedResults[2].ComplexName);

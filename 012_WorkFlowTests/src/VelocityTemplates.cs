@@ -41,7 +41,7 @@ namespace WorkFlowTests
             string assemblyName = "TestWorkFlowLibrary";
 
             //get the velocity engine for the template with no class types to pass
-            INVelocityEngine VelocityEngine = NVelocityEngineFactory.CreateNVelocityAssemblyEngine(assemblyName , "EventAbstractionAPI.RuleEngine", true);
+            INVelocityEngine velocityEngine = NVelocityEngineFactory.CreateNVelocityAssemblyEngine(assemblyName , "EventAbstractionAPI.RuleEngine", true);
 
             //get the dictionary with parameters required by the template
 
@@ -53,10 +53,7 @@ namespace WorkFlowTests
             dict.Add("EventType2", "eventType3");
             dict.Add("ComplexEvent", "eventType1");
             //process the template with the parameter dictionary
-            string result = VelocityEngine.Process(dict, "Resources.SequenceRule.vm");
-
-
-            return result;
+            return velocityEngine.Process(dict, "Resources.SequenceRule.vm");
 
         }
 
