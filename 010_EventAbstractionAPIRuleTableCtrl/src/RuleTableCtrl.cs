@@ -167,14 +167,14 @@ namespace EventAbstractionAPI.RuleTableCtrl
 						if (a > 0)
 							Action_parameter += ", ";
 
-						bool checkSTRINGType = false;
+						bool isStringType = false;
                         try{
                             // A null datatypeID throws inside the try and is then treated as not a
                             // string.
-                            checkSTRINGType = r.producedAction.invokeActionExpression.arguements[a].datatypeID.ToLower() == "string";
+                            isStringType = r.producedAction.invokeActionExpression.arguements[a].datatypeID.ToLower() == "string";
                         }catch (Exception){}
 
-                        if (checkSTRINGType)
+                        if (isStringType)
 							Action_parameter += "\"" + r.producedAction.invokeActionExpression.arguements[a].lexicalValue + "\"";
 						else
 							Action_parameter += r.producedAction.invokeActionExpression.arguements[a].lexicalValue;
@@ -358,14 +358,14 @@ namespace EventAbstractionAPI.RuleTableCtrl
 			Point screenLocation = this.PointToScreen(((Button)sender).Location);
 
 			// Show it below. If not room to show below, show it above.
-			int YPosi = screenLocation.Y - (_optionsForm.Height);
+			int popupTop = screenLocation.Y - (_optionsForm.Height);
 
 			// The popup is placed above the button. If that would put its top off screen (Y < 0),
 			// it is placed directly below the button instead.
-			if(YPosi < 0)
-				YPosi = screenLocation.Y + ((Button)sender).Height;
+			if(popupTop < 0)
+				popupTop = screenLocation.Y + ((Button)sender).Height;
 
-			screenLocation.Y = YPosi;
+			screenLocation.Y = popupTop;
 
 			_popupHelper.ShowPopup(this.ParentForm, _optionsForm, screenLocation);
         }
@@ -808,12 +808,12 @@ namespace EventAbstractionAPI.RuleTableCtrl
         {
             // Columns 3 (Condition) and 7 (Postcondition) are shrunk to 1 pixel.
             // RuleTableCtrl_Load calls this so the start state matches _columnshidden = true.
-            ColumnStyle colStyle000 = new ColumnStyle(SizeType.Absolute, 1f);
-            ColumnStyle colStyle001 = new ColumnStyle(SizeType.Absolute, 1f);
+            ColumnStyle conditionStyle = new ColumnStyle(SizeType.Absolute, 1f);
+            ColumnStyle postconditionStyle = new ColumnStyle(SizeType.Absolute, 1f);
 
             tableLayoutPanel1.SuspendLayout();
-            tableLayoutPanel1.ColumnStyles[3] = colStyle000;
-            tableLayoutPanel1.ColumnStyles[7] = colStyle001;
+            tableLayoutPanel1.ColumnStyles[3] = conditionStyle;
+            tableLayoutPanel1.ColumnStyles[7] = postconditionStyle;
             tableLayoutPanel1.ResumeLayout();
             _columnshidden = true;
         }
@@ -821,12 +821,12 @@ namespace EventAbstractionAPI.RuleTableCtrl
         private void showConditionColumns()
         {
             // Restores the two columns as 16 and 17 percent of the table width.
-            ColumnStyle colStyle000 = new ColumnStyle(SizeType.Percent, 16f);
-            ColumnStyle colStyle001 = new ColumnStyle(SizeType.Percent, 17f);
+            ColumnStyle conditionStyle = new ColumnStyle(SizeType.Percent, 16f);
+            ColumnStyle postconditionStyle = new ColumnStyle(SizeType.Percent, 17f);
 
             tableLayoutPanel1.SuspendLayout();
-            tableLayoutPanel1.ColumnStyles[3] = colStyle000;
-            tableLayoutPanel1.ColumnStyles[7] = colStyle001;
+            tableLayoutPanel1.ColumnStyles[3] = conditionStyle;
+            tableLayoutPanel1.ColumnStyles[7] = postconditionStyle;
             tableLayoutPanel1.ResumeLayout();
             _columnshidden = false;
         }
